@@ -96,7 +96,7 @@ public class AddBuildingButton : MonoBehaviour
 		m_TempPrice = (uint)Database.Instance.GetBuildingPrice(m_LocationType);
 		m_TempMoney = Gameplay.Instance.GetMoney();
 		m_PriceLabel.text = Gameplay.FormatMoneyString(m_TempPrice);
-		m_PriceLabel_Access.m_Text = Localization.Get("Accessibility_AddProductionSlot_XX").Replace("XX", Gameplay.FormatMoneyString(m_TempPrice, includeIcon: false));
+		m_PriceLabel_Access.m_Text = Localization.Get("Accessibility_AddProductionSlot_XX").Replace("XX", Gameplay.FormatMoneyString(m_TempPrice, false));
 		// The red colour marks a price the current gold cannot cover.
 		m_PriceLabel.color = ((m_TempMoney >= m_TempPrice) ? Color.white : Gameplay.Instance.m_RedColor);
 	}

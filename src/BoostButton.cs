@@ -89,7 +89,7 @@ public class BoostButton : MonoBehaviour
 		}
 		float num = m_Slot.GetRemainingDurationInSeconds();
 		m_RemainingDurationBar.value = num / m_Slot.GetBoostDurationInSeconds();
-		m_RemainingDurationLabel.text = Gameplay.FormatTimeString(num, showAsHours: false);
+		m_RemainingDurationLabel.text = Gameplay.FormatTimeString(num, false);
 		// Splits the remaining seconds into whole minutes and leftover seconds for the spoken
 		// label, for example 125 s gives 2 and 5.
 		int num2 = 0;

@@ -1,0 +1,273 @@
+using UnityEngine;
+using System;
+using System.Reflection;
+
+/// <summary>
+/// Scene 0, written as code: creates the game's objects, links them as the scene did, and
+/// registers the prefabs that Resources.Load asks for. Widgets that a script needs but the
+/// scene does not name are made by the engine when the script is added.
+/// </summary>
+public static class Scene0
+{
+	// Tween fields whose finishing calls a method of the same script, as the prefabs linked them.
+	static readonly string[][] sTweenLinks =
+	{
+		new[] { "m_ClosingTween", "CloseTweenDone", "TweenDone" },
+		new[] { "m_FadeOutTween", "GoToNextScreen", "ScreenClosed", "FadeoutDone", "FadeOutDone" },
+		new[] { "m_FadeInTween", "FadeinDone" },
+		new[] { "m_FadeOut", "RemoveArrow" },
+		new[] { "m_CenterOnScreenTween", "OpenTweensFinished" },
+		new[] { "m_SaleScaleTween", "AmountUpdateTweenDone" },
+	};
+
+	static readonly Database.LocationTypes[] sMapLocations =
+	{
+		Database.LocationTypes.City, Database.LocationTypes.Castle, Database.LocationTypes.Princess, Database.LocationTypes.Homestead,
+		Database.LocationTypes.Lumberyard, Database.LocationTypes.Farm, Database.LocationTypes.Mine, Database.LocationTypes.Quarry,
+		Database.LocationTypes.Furnace, Database.LocationTypes.Blacksmith, Database.LocationTypes.Workshop, Database.LocationTypes.Jeweler
+	};
+
+	public static void Build()
+	{
+		RegisterPrefabs();
+
+		GameObject game = New("Game", null);
+		Gameplay gameplay = game.AddComponent<Gameplay>();
+		game.AddComponent<TipsManagement>();
+		gameplay.m_DailyPunchCard = game.AddComponent<DailyPunchCard>();
+		gameplay.m_BoostsAndUpgrades = game.AddComponent<BoostManagement>();
+		gameplay.m_AdMobAds = game.AddComponent<AdMobAds>();
+		gameplay.m_PrincessAnimator = New("Princess", game.transform).AddComponent<Animator>();
+		gameplay.m_PrincessScaleAnimator = gameplay.m_PrincessAnimator.gameObject.AddComponent<Animator>();
+		gameplay.m_Homestead = New("Homestead", game.transform).AddComponent<Homestead>();
+		GameObject levels = New("Levels", gameplay.m_Homestead.transform);
+		gameplay.m_Homestead.m_Levels = new GameObject[5];
+		for (int i = 0; i < gameplay.m_Homestead.m_Levels.Length; i++)
+		{
+			gameplay.m_Homestead.m_Levels[i] = New("Level" + (i + 1), levels.transform);
+			New("BuildFX", gameplay.m_Homestead.m_Levels[i].transform).AddComponent<ParticleSystem>();
+		}
+
+		GameObject debugCanvas = New("DebugCanvas", null);
+		GameObject debugPanel = New("DebugPanel", debugCanvas.transform);
+		gameplay.DebugLabel = New("DebugLabel", debugPanel.transform).AddComponent<UnityEngine.UI.Text>();
+		gameplay.DebugLabel_Full = New("DebugLabel_Full", debugPanel.transform).AddComponent<UnityEngine.UI.Text>();
+		debugPanel.SetActive(false);
+
+		GameObject root = New("UIRoot", null);
+		root.AddComponent<UIRoot>();
+		ScreenSystem screens = New("ScreenSystem", root.transform).AddComponent<ScreenSystem>();
+
+		GameWorld world = New("GameWorld", root.transform).AddComponent<GameWorld>();
+		world.m_MapScrollView.transform.SetParent(world.m_Container.transform, false);
+		world.m_MapTexture.transform.SetParent(world.m_MapScrollView.transform, false);
+		Link(world.gameObject);
+		foreach (Database.LocationTypes location in sMapLocations)
+			AddLocationButton(world.m_MapTexture.transform, location);
+
+		screens.m_TopMenu = Wired("TopMenu", root.transform, typeof(TopMenu)).GetComponent<TopMenu>();
+		screens.m_TopMenu.m_BoostIndicators = Children<UISprite>(screens.m_TopMenu, "BoostIndicator", 4);
+		screens.m_TopMenu.m_BoostScaleTweens = Children<TweenScale>(screens.m_TopMenu, "BoostScaleTween", 4);
+		screens.m_BottomMenu = Wired("BottomMenu", root.transform, typeof(BottomMenu)).GetComponent<BottomMenu>();
+
+		gameplay.m_OptionsMenu = Wired("OptionsMenu", root.transform, typeof(OptionsMenu)).GetComponent<OptionsMenu>();
+		foreach (LanguageButton.ELanguage language in new[] { LanguageButton.ELanguage.English, LanguageButton.ELanguage.German })
+		{
+			GameObject button = New("Language_" + language, gameplay.m_OptionsMenu.m_LanguageButtonContainer.transform);
+			button.AddComponent<UIWidget>();
+			button.AddComponent<LanguageButton>().m_Language = language;
+			button.AddComponent<UIToggle>();
+			OnClick(button, gameplay.m_OptionsMenu, "OnLanguageButton", language);
+		}
+		gameplay.m_OptionsMenu.gameObject.SetActive(false);
+
+		game.SetActive(true);
+		root.SetActive(true);
+		debugCanvas.SetActive(true);
+
+		ScreenSystem.SwitchToScreen(ScreenSystem.ScreenId.Main);
+	}
+
+	static void AddLocationButton(Transform map, Database.LocationTypes location)
+	{
+		LocationButton button = New(location.ToString(), map).AddComponent<LocationButton>();
+		button.m_Location = location;
+		button.m_LocationTexture.spriteName = location + "_Normal";
+		button.m_LocationName.gameObject.AddComponent<UILocalize>().key = "Location_" + location;
+		button.m_BuyLocationButton.gameObject.AddComponent<UAP_BaseElement>();
+		button.m_StatusIcon.AddComponent<UISprite>().spriteName = "map_altert";
+		EventDelegate.Add(button.m_BuyLocationButton.onClick, button.OnBuyLocation);
+		EventDelegate.Add(button.m_EnterLocationButton.onClick, button.OnEnterLocation);
+		Link(button.gameObject);
+	}
+
+	//-------------------------------------------------
+	// Prefabs
+
+	static void RegisterPrefabs()
+	{
+		Resources.Register("Game/Database", () => Wired("Database", null, typeof(Database)));
+		Resources.Register("Game/InternetReachability", () => Wired("InternetReachability", null, typeof(InternetReachabilityVerifier)));
+		Resources.Register("Game/Location", () => Wired("Location", null, typeof(Location)));
+		Resources.Register("Particles/BuildingUnlockFX", () => Wired("BuildingUnlockFX", null, typeof(RenderQueueModifier), typeof(ParticleSystem)));
+		Resources.Register("UIElements/TreasureChest", () => Wired("TreasureChest", null, typeof(UISprite), typeof(TreasureChest)));
+		Resources.Register("UIElements/RewardPopup2D", () => Popup("RewardPopup2D"));
+		Resources.Register("UIElements/TreasureChestRewardPopup2D", () => Popup("TreasureChestRewardPopup2D"));
+		Resources.Register("UIElements/MarketProductButton", MarketProductButtonPrefab);
+		Resources.Register("UIElements/QuestButton", () => Wired("QuestButton", null, typeof(QuestButton)));
+		Resources.Register("UIElements/UpgradeButton", () => Wired("UpgradeButton", null, typeof(UpgradeButton)));
+		Resources.Register("UIElements/RestartListEntry", () => Wired("RestartListEntry", null, typeof(RestartListEntry)));
+
+		Resources.Register("Screens/Main", () => Wired("MainMenu", null, typeof(MainMenuScreen)));
+		Resources.Register("Screens/MapView", () => Wired("MapView", null, typeof(MapViewScreen)));
+		Resources.Register("Screens/Location", () => Wired("LocationScreen", null, typeof(LocationScreen)));
+		Resources.Register("Screens/Market", () => Wired("MarketScreen", null, typeof(MarketScreen)));
+		Resources.Register("Screens/Quests", () => Wired("QuestsScreen", null, typeof(QuestsScreen)));
+		Resources.Register("Screens/Boosts", () => Wired("BoostsScreen", null, typeof(BoostsScreen)));
+		Resources.Register("Screens/Upgrades", () => Wired("UpgradesScreen", null, typeof(UpgradesScreen)));
+		Resources.Register("Screens/Princess", () => Wired("PrincessScreen", null, typeof(PrincessScreen)));
+		Resources.Register("Screens/Homestead", () => Wired("HomesteadScreen", null, typeof(HomesteadScreen)));
+		Resources.Register("Screens/RestartRewards", () => Wired("RestartRewardsScreen", null, typeof(RestartRewardsScreen)));
+		Resources.Register("Screens/MoreGames", () => Wired("MoreGamesScreen", null, typeof(MoreGamesScreen)));
+
+		foreach (Type window in new[] { typeof(ConfirmationWindow), typeof(BuyLocationWindow), typeof(ExtendStorageWindow), typeof(RateAppWindow),
+			typeof(ResetGameWindow), typeof(RefreshAllInfoWindow), typeof(DebugWindow), typeof(QuestInfoWindow), typeof(BoostInfoWindow),
+			typeof(BoostConfirmationWindow), typeof(TutorialWindow), typeof(HelpWindow), typeof(HelpArrow) })
+		{
+			Type type = window;
+			Resources.Register("Windows/" + type.Name, () => Wired(type.Name, null, type));
+		}
+		Resources.Register("Windows/BuildingInfoWindow", BuildingInfoWindowPrefab);
+	}
+
+	static GameObject Popup(string name)
+	{
+		GameObject popup = New(name, null);
+		UILabel label = New("Label", popup.transform).AddComponent<UILabel>();
+		New("Access", label.transform).AddComponent<UAP_BaseElement>();
+		popup.SetActive(true);
+		return popup;
+	}
+
+	static GameObject MarketProductButtonPrefab()
+	{
+		GameObject go = New("MarketProductButton", null);
+		MarketProductButton button = go.AddComponent<MarketProductButton>();
+		button.m_SliderThumb.gameObject.AddComponent<BoxCollider>();
+		button.m_SaleSlider.gameObject.AddComponent<UIWidget>();
+		button.m_SellButtons = Children<UIButton>(button, "SellButton", 4);
+		button.m_SellButtons_Access = Children<UAP_BaseElement>(button, "SellButton_Access", 4);
+		EventDelegate.Add(button.m_SaleSlider.onChange, button.SliderMoved);
+		Link(go);
+		go.SetActive(true);
+		return go;
+	}
+
+	static GameObject BuildingInfoWindowPrefab()
+	{
+		GameObject go = New("BuildingInfoWindow", null);
+		BuildingInfoWindow window = go.AddComponent<BuildingInfoWindow>();
+		window.m_Product_1 = ProductButton(window, 1);
+		window.m_Product_2 = ProductButton(window, 2);
+		window.m_Product_3 = ProductButton(window, 3);
+		window.m_Product_4 = ProductButton(window, 4);
+		window.m_Products_Access = Children<UAP_BaseElement>(window, "Product_Access", 4);
+		window.m_Container_2Ingredient_Product_Access = Children<UAP_BaseElement>(window, "Ingredient2_Access", 2);
+		window.m_Container_3Ingredient_Product_Access = Children<UAP_BaseElement>(window, "Ingredient3_Access", 3);
+		// Each ingredient icon sits in its container next to its count label.
+		Ingredient(window.m_Container_1Ingredient, window.m_Container_1Ingredient_I1);
+		Ingredient(window.m_Container_2Ingredients, window.m_Container_2Ingredients_I1);
+		Ingredient(window.m_Container_2Ingredients, window.m_Container_2Ingredients_I2);
+		Ingredient(window.m_Container_3Ingredients, window.m_Container_3Ingredients_I1);
+		Ingredient(window.m_Container_3Ingredients, window.m_Container_3Ingredients_I2);
+		Ingredient(window.m_Container_3Ingredients, window.m_Container_3Ingredients_I3);
+		Link(go);
+		go.SetActive(true);
+		return go;
+	}
+
+	static BuildingProductButton ProductButton(BuildingInfoWindow window, int index)
+	{
+		GameObject go = New("Product_" + index, window.transform);
+		go.AddComponent<UIToggle>();
+		go.AddComponent<UIButton>();
+		BuildingProductButton button = go.AddComponent<BuildingProductButton>();
+		EventDelegate.Add(go.GetComponent<UIButton>().onClick, button.ProductButtonClicked);
+		return button;
+	}
+
+	static void Ingredient(GameObject container, UISprite icon)
+	{
+		GameObject holder = New(icon.name, container.transform);
+		icon.transform.SetParent(holder.transform, false);
+		New("Count", holder.transform).AddComponent<UILabel>();
+	}
+
+	//-------------------------------------------------
+	// Building blocks
+
+	// A new object; a root stays inactive until its builder has linked it.
+	static GameObject New(string name, Transform parent)
+	{
+		GameObject go = new GameObject(name);
+		if (parent != null)
+			go.transform.SetParent(parent, false);
+		else
+			go.SetActive(false);
+		return go;
+	}
+
+	static GameObject Wired(string name, Transform parent, params Type[] components)
+	{
+		GameObject go = New(name, parent);
+		foreach (Type type in components)
+			go.AddComponent(type);
+		Link(go);
+		go.SetActive(true);
+		return go;
+	}
+
+	static T[] Children<T>(Component owner, string name, int count) where T : Component
+	{
+		T[] children = new T[count];
+		for (int i = 0; i < count; i++)
+		{
+			GameObject child = new GameObject(name + i);
+			child.transform.SetParent(owner.transform, false);
+			children[i] = child.AddComponent<T>();
+			if (children[i] is UITweener tween)
+				tween.enabled = false;
+		}
+		return children;
+	}
+
+	static void OnClick(GameObject go, MonoBehaviour target, string method, object argument)
+	{
+		UIButton button = go.GetComponent<UIButton>() ?? go.AddComponent<UIButton>();
+		EventDelegate call = new EventDelegate(target, method);
+		call.parameters = new[] { new EventDelegate.Parameter { value = argument } };
+		button.onClick.Add(call);
+	}
+
+	// Tweens rest until a script plays them, and their finishing calls the linked method.
+	static void Link(GameObject go)
+	{
+		foreach (UITweener tween in go.GetComponentsInChildren<UITweener>(true))
+			tween.enabled = false;
+
+		foreach (MonoBehaviour script in go.GetComponentsInChildren<MonoBehaviour>(true))
+			foreach (string[] link in sTweenLinks)
+			{
+				FieldInfo field = script.GetType().GetField(link[0]);
+				UITweener tween = field == null ? null : field.GetValue(script) as UITweener;
+				if (tween == null)
+					continue;
+				for (int i = 1; i < link.Length; i++)
+					if (script.GetType().GetMethod(link[i], Type.EmptyTypes) != null)
+					{
+						tween.onFinished.Add(new EventDelegate(script, link[i]));
+						break;
+					}
+			}
+	}
+}

@@ -1,0 +1,30 @@
+// Stand-in for Unity Ads: an ad is always ready, "plays" at once and reports that it finished.
+using System;
+
+namespace UnityEngine.Advertisements
+{
+	public enum ShowResult
+	{
+		Failed,
+		Skipped,
+		Finished
+	}
+
+	public class ShowOptions
+	{
+		public Action<ShowResult> resultCallback { get; set; }
+	}
+
+	public static class Advertisement
+	{
+		public static bool IsReady(string placementId)
+		{
+			return true;
+		}
+
+		public static void Show(string placementId, ShowOptions showOptions)
+		{
+			showOptions.resultCallback(ShowResult.Finished);
+		}
+	}
+}
