@@ -26,7 +26,14 @@ public static class Program
 			if (line.Trim().Length == 0 || line.StartsWith("#"))
 				continue;
 			Console.WriteLine("> " + line);
-			Console.WriteLine(player.Command(line));
+			try
+			{
+				Console.WriteLine(player.Command(line));
+			}
+			catch (Exception e)
+			{
+				Console.WriteLine("error: " + (e.InnerException ?? e).Message);
+			}
 		}
 		return 0;
 	}

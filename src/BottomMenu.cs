@@ -74,10 +74,12 @@ public class BottomMenu : MonoBehaviour
 		if (currentScreenID == ScreenSystem.ScreenId.Princess)
 		{
 			helpWindow = HelpWindow.HelpTopic.PRINCESS;
+			locationType = Database.LocationTypes.Princess;
 		}
 		if (currentScreenID == ScreenSystem.ScreenId.Quests || currentScreenID == ScreenSystem.ScreenId.Boosts || currentScreenID == ScreenSystem.ScreenId.Upgrades)
 		{
 			helpWindow = HelpWindow.HelpTopic.CASTLE;
+			locationType = Database.LocationTypes.Castle;
 		}
 		ScreenSystem.ShowHelpWindow(helpWindow, locationType);
 	}

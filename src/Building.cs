@@ -16,8 +16,7 @@ public class Building : MonoBehaviour
 	{
 		Nothing,
 		NoProduct,
-		MissingIngredients,
-		StorageFull
+		MissingIngredients
 	}
 
 	private Database.LocationTypes	m_LocationType;
@@ -118,8 +117,9 @@ public class Building : MonoBehaviour
 			}
 		}
 
+		// Full storage holds the cycle too, but it is no error of this building: the City's map icon shows it
 		UpdateProductionState();
-		if (m_ProductionError != ProductionError.Nothing)
+		if (m_ProductionError != ProductionError.Nothing || Gameplay.Instance.IsStorageFull())
 		{
 			return;
 		}
@@ -166,10 +166,6 @@ public class Building : MonoBehaviour
 		{
 			m_ProductionError = ProductionError.MissingIngredients;
 		}
-		else if (Gameplay.Instance.IsStorageFull())
-		{
-			m_ProductionError = ProductionError.StorageFull;
-		}
 		else
 		{
 			m_ProductionError = ProductionError.Nothing;
@@ -205,10 +201,10 @@ public class Building : MonoBehaviour
 		return net / GetProductionTime();
 	}
 
-	// The ProductionSpeed modifier scales the time (0.8 = faster)
+	// Database applies the ProductionSpeed modifier already
 	private float GetProductionTime()
 	{
-		return (float)Database.Instance.GetProductionTime(m_Product) * Gameplay.Instance.m_BoostsAndUpgrades.GetPercentageModifier(BoostBase.RewardType.ProductionSpeed, m_LocationType, false);
+		return Database.Instance.GetProductionTime(m_Product);
 	}
 
 	// One product a cycle, plus the flat ProductionOutput upgrade

@@ -405,7 +405,8 @@ public class Gameplay : MonoBehaviour {
 			m_NoScreenUpdate = false;
 		}
 
-		// Save total money, storage and production
+		// Save total money, storage and production (SaveGame_Full skips saving while catching up)
+		m_IsCatchingUp = false;
 		if(saveWhenDone) {
 			SaveGame_Full();
 		}
@@ -417,7 +418,6 @@ public class Gameplay : MonoBehaviour {
 			yield return Timing.WaitForSeconds(1.5f - waitTime);
 		}
 
-		m_IsCatchingUp = false;
 		ScreenSystem.ShowTimeCatchupScreen(false);
 	}
 	
@@ -1772,6 +1772,7 @@ public class Gameplay : MonoBehaviour {
 		m_OptionsMenuOpen = m_OptionsMenu.gameObject.activeInHierarchy;
 		m_OptionsMenu.gameObject.SetActive(!m_OptionsMenuOpen);
 		m_OptionsMenuOpen = !m_OptionsMenuOpen;
+		if(m_OptionsMenuOpen) m_OptionsMenu.Init();
 	}
 	
 	public Location GetLocation(Database.LocationTypes location) {

@@ -59,12 +59,12 @@ public class LocationScreen : GameScreen
 			GameObject go = NGUITools.AddChild(gameObject, null);
 			go.name = "AddBuildingButton";
 			m_AddBuildingButton = go.AddComponent<AddBuildingButton>();
+			m_AddBuildingButton.m_NoMoneyTweenJiggle.enabled = false;
 		}
 		EventDelegate.Add(m_AddBuildingButton.m_BuyButton.onClick, m_AddBuildingButton.AddBuilding);
 		m_AddBuildingButton.Init(BuyBuilding, m_LocationType);
 
 		UpdateBuildingList();
-		UpdateLocationStats();
 
 		// The tips look at m_AllBuildings[0], so the entries must exist by now
 		TipsManagement.Instance.LocationScreenOpened(m_LocationType);
@@ -155,7 +155,6 @@ public class LocationScreen : GameScreen
 	{
 		Gameplay.Instance.BuyBuilding(m_LocationType);
 		UpdateBuildingList();
-		UpdateLocationStats();
 	}
 
 	//--------------------------------------------------------------------------------------------------
@@ -185,18 +184,19 @@ public class LocationScreen : GameScreen
 
 	public void UpdateLocationStats()
 	{
-		m_LocationStatsLabel.text = Localization.Get("Location_Stats_XX_YY")
-			.Replace("XX", m_Location.GetSlotCount().ToString("0"))
-			.Replace("YY", m_Location.GetAutomationCount().ToString("0"));
-
 		UpdateProductionInfo();
 	}
 
 	/// <summary>
-	/// Refreshes every entry. Also the receiver of BuildingInfoWindow.Close's broadcast.
+	/// Refreshes the stats and every entry. Also the receiver of BuildingInfoWindow.Close's
+	/// broadcast.
 	/// </summary>
 	public void UpdateProductionInfo()
 	{
+		m_LocationStatsLabel.text = Localization.Get("Location_Stats_XX_YY")
+			.Replace("XX", m_Location.GetSlotCount().ToString("0"))
+			.Replace("YY", m_Location.GetAutomationCount().ToString("0"));
+
 		for(int i = 0; i < m_AllBuildings.Count; i++)
 		{
 			Building building = m_Location.GetBuilding(i);
@@ -227,8 +227,11 @@ public class LocationScreen : GameScreen
 				return string.Empty;
 			case Building.ProductionError.MissingIngredients:
 				return Localization.Get("Building_MissingIngredients");
-			case Building.ProductionError.StorageFull:
-				return Localization.Get("Building_StorageFull");
+		}
+
+		if(Gameplay.Instance.IsStorageFull())
+		{
+			return Localization.Get("Building_StorageFull");
 		}
 
 		if(!building.IsManual())

@@ -19,7 +19,7 @@ public class MapViewScreen : GameScreen
 		ScreenSystem.ShowBackground(false);
 
 		GameWorld.Show(true);
-		BottomMenu.SetScreenName(Localization.Get("World_Map"));
+		BottomMenu.SetScreenName(Localization.Get("WorldMap"));
 		TipsManagement.Instance.GotoWorldMap();
 	}
 }

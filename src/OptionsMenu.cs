@@ -478,6 +478,8 @@ public class OptionsMenu : MonoBehaviour
     {
         // The import result is not checked; the confirmation is shown either way.
         bool couldLoad = SaveGame.saveGame.LoadFromImportString(saveGameString);
+        // Stops the autosave writing the running game over the import, as the legacy load does
+        Gameplay.Instance.SetNotActivelyPlaying();
     }
 
     private static void TriggerLoadFromString()

@@ -30,13 +30,13 @@ public static class Scene0
 	public static void Build()
 	{
 		RegisterPrefabs();
+		PaymentSystem.purchaseCompleted = Gameplay.OnAdFreeBoostsPurchased;
 
 		GameObject game = New("Game", null);
 		Gameplay gameplay = game.AddComponent<Gameplay>();
 		game.AddComponent<TipsManagement>();
 		gameplay.m_DailyPunchCard = game.AddComponent<DailyPunchCard>();
 		gameplay.m_BoostsAndUpgrades = game.AddComponent<BoostManagement>();
-		gameplay.m_AdMobAds = game.AddComponent<AdMobAds>();
 		gameplay.m_PrincessAnimator = New("Princess", game.transform).AddComponent<Animator>();
 		gameplay.m_PrincessScaleAnimator = gameplay.m_PrincessAnimator.gameObject.AddComponent<Animator>();
 		gameplay.m_Homestead = New("Homestead", game.transform).AddComponent<Homestead>();
@@ -57,6 +57,7 @@ public static class Scene0
 		GameObject root = New("UIRoot", null);
 		root.AddComponent<UIRoot>();
 		ScreenSystem screens = New("ScreenSystem", root.transform).AddComponent<ScreenSystem>();
+		screens.m_TimeCatchupScreen.gameObject.AddComponent<UILocalize>().key = "TimeCatchup";
 
 		GameWorld world = New("GameWorld", root.transform).AddComponent<GameWorld>();
 		world.m_MapScrollView.transform.SetParent(world.m_Container.transform, false);
@@ -76,10 +77,18 @@ public static class Scene0
 			GameObject button = New("Language_" + language, gameplay.m_OptionsMenu.m_LanguageButtonContainer.transform);
 			button.AddComponent<UIWidget>();
 			button.AddComponent<LanguageButton>().m_Language = language;
-			button.AddComponent<UIToggle>();
+			button.AddComponent<UIToggle>().group = 1;
 			OnClick(button, gameplay.m_OptionsMenu, "OnLanguageButton", language);
+			// The screens and menus outside the options menu relabel themselves too
+			EventDelegate.Add(button.GetComponent<UIButton>().onClick, () => root.BroadcastMessage("OnLanguageChanged", SendMessageOptions.DontRequireReceiver));
 		}
-		gameplay.m_OptionsMenu.gameObject.SetActive(false);
+		OptionsMenu options = gameplay.m_OptionsMenu;
+		EventDelegate.Add(options.m_MusicEnabled.onChange, options.ToggleMusic);
+		EventDelegate.Add(options.m_SFXEnabled.onChange, options.ToggleSFX);
+		EventDelegate.Add(options.m_NotificationsEnabled.onChange, options.ToggleNotifications);
+		EventDelegate.Add(options.m_AccesibilityEnabled.onChange, options.ToggleAccessibility);
+		options.gameObject.SetActive(false);
+		GameAudio.m_Music = New("Music", game.transform).AddComponent<AudioSource>();
 
 		game.SetActive(true);
 		root.SetActive(true);
@@ -93,7 +102,7 @@ public static class Scene0
 		LocationButton button = New(location.ToString(), map).AddComponent<LocationButton>();
 		button.m_Location = location;
 		button.m_LocationTexture.spriteName = location + "_Normal";
-		button.m_LocationName.gameObject.AddComponent<UILocalize>().key = "Location_" + location;
+		button.m_LocationName.gameObject.AddComponent<UILocalize>().key = location.ToString();
 		button.m_BuyLocationButton.gameObject.AddComponent<UAP_BaseElement>();
 		button.m_StatusIcon.AddComponent<UISprite>().spriteName = "map_altert";
 		EventDelegate.Add(button.m_BuyLocationButton.onClick, button.OnBuyLocation);
@@ -122,22 +131,99 @@ public static class Scene0
 		Resources.Register("Screens/MapView", () => Wired("MapView", null, typeof(MapViewScreen)));
 		Resources.Register("Screens/Location", () => Wired("LocationScreen", null, typeof(LocationScreen)));
 		Resources.Register("Screens/Market", () => Wired("MarketScreen", null, typeof(MarketScreen)));
-		Resources.Register("Screens/Quests", () => Wired("QuestsScreen", null, typeof(QuestsScreen)));
+		Resources.Register("Screens/Quests", QuestsScreenPrefab);
 		Resources.Register("Screens/Boosts", () => Wired("BoostsScreen", null, typeof(BoostsScreen)));
 		Resources.Register("Screens/Upgrades", () => Wired("UpgradesScreen", null, typeof(UpgradesScreen)));
 		Resources.Register("Screens/Princess", () => Wired("PrincessScreen", null, typeof(PrincessScreen)));
 		Resources.Register("Screens/Homestead", () => Wired("HomesteadScreen", null, typeof(HomesteadScreen)));
-		Resources.Register("Screens/RestartRewards", () => Wired("RestartRewardsScreen", null, typeof(RestartRewardsScreen)));
+		Resources.Register("Screens/RestartRewards", RestartRewardsScreenPrefab);
 		Resources.Register("Screens/MoreGames", () => Wired("MoreGamesScreen", null, typeof(MoreGamesScreen)));
 
-		foreach (Type window in new[] { typeof(ConfirmationWindow), typeof(BuyLocationWindow), typeof(ExtendStorageWindow), typeof(RateAppWindow),
-			typeof(ResetGameWindow), typeof(RefreshAllInfoWindow), typeof(DebugWindow), typeof(QuestInfoWindow), typeof(BoostInfoWindow),
-			typeof(BoostConfirmationWindow), typeof(TutorialWindow), typeof(HelpWindow), typeof(HelpArrow) })
+		Resources.Register("Windows/BuyLocationWindow", BuyLocationWindowPrefab);
+		foreach (Type window in new[] { typeof(ConfirmationWindow), typeof(ExtendStorageWindow), typeof(RateAppWindow),
+			typeof(RefreshAllInfoWindow), typeof(DebugWindow), typeof(QuestInfoWindow), typeof(BoostInfoWindow),
+			typeof(TutorialWindow), typeof(HelpWindow) })
 		{
 			Type type = window;
 			Resources.Register("Windows/" + type.Name, () => Wired(type.Name, null, type));
 		}
 		Resources.Register("Windows/BuildingInfoWindow", BuildingInfoWindowPrefab);
+		Resources.Register("Windows/HelpArrow", HelpArrowPrefab);
+		Resources.Register("Windows/ResetGameWindow", ResetGameWindowPrefab);
+		Resources.Register("Windows/BoostConfirmationWindow", BoostConfirmationWindowPrefab);
+	}
+
+	static GameObject QuestsScreenPrefab()
+	{
+		GameObject go = New("QuestsScreen", null);
+		QuestsScreen screen = go.AddComponent<QuestsScreen>();
+		screen.m_BoostButtons = Children<BoostButton>(screen, "BoostButton", 4);
+		screen.m_ArrowTarget_FirstBoostButton = screen.m_BoostButtons[0].transform;
+		// Each slot: a padlock when locked, a free sign when open, the countdown while a boost runs.
+		foreach (BoostButton button in screen.m_BoostButtons)
+		{
+			button.m_DisabledLayer.AddComponent<UISprite>().spriteName = "icon_padlock";
+			button.m_EnabledLayer.AddComponent<UISprite>().spriteName = "rewards";
+			button.m_RemainingDurationBar.transform.SetParent(button.m_ActiveLayer.transform, false);
+			button.m_RemainingDurationLabel.transform.SetParent(button.m_ActiveLayer.transform, false);
+		}
+		Link(go);
+		go.SetActive(true);
+		return go;
+	}
+
+	static GameObject ResetGameWindowPrefab()
+	{
+		GameObject go = New("ResetGameWindow", null);
+		ResetGameWindow window = go.AddComponent<ResetGameWindow>();
+		UnityEngine.Object.Destroy(window.m_RestartListEntry);
+		window.m_RestartListEntry = Resources.Load("UIElements/RestartListEntry") as GameObject;
+		window.m_NoRewardsLabel.gameObject.AddComponent<UILocalize>().key = "Restart_NoRewards";
+		Link(go);
+		go.SetActive(true);
+		return go;
+	}
+
+	// Each store's price sits on its purchase button.
+	static GameObject BoostConfirmationWindowPrefab()
+	{
+		GameObject go = New("BoostConfirmationWindow", null);
+		BoostConfirmationWindow window = go.AddComponent<BoostConfirmationWindow>();
+		window.m_PriceLabel_Android.transform.SetParent(window.m_Android_PurchaseButton.transform, false);
+		window.m_PriceLabel_iOS.transform.SetParent(window.m_iOS_PurchaseButton.transform, false);
+		Link(go);
+		go.SetActive(true);
+		return go;
+	}
+
+	// The OK button waits, hidden in its container, until the rewards have been shown.
+	static GameObject RestartRewardsScreenPrefab()
+	{
+		GameObject go = New("RestartRewardsScreen", null);
+		RestartRewardsScreen screen = go.AddComponent<RestartRewardsScreen>();
+		screen.m_OkButton.transform.SetParent(screen.m_OKButtonContainer.transform, false);
+		New("Label", screen.m_OkButton.transform).AddComponent<UILabel>().gameObject.AddComponent<UILocalize>().key = "OK";
+		screen.m_OKButtonContainer.SetActive(false);
+		Link(go);
+		go.SetActive(true);
+		return go;
+	}
+
+	static GameObject BuyLocationWindowPrefab()
+	{
+		GameObject go = New("BuyLocationWindow", null);
+		BuyLocationWindow window = go.AddComponent<BuyLocationWindow>();
+		window.m_Products = Children<UAP_BaseElement>(window, "Product_Access", 4);
+		Link(go);
+		go.SetActive(true);
+		return go;
+	}
+
+	static GameObject HelpArrowPrefab()
+	{
+		GameObject go = Wired("HelpArrow", null, typeof(UIWidget), typeof(HelpArrow));
+		go.GetComponent<HelpArrow>().m_Arrow.gameObject.AddComponent<UISprite>().spriteName = "help_arrow";
+		return go;
 	}
 
 	static GameObject Popup(string name)
@@ -181,6 +267,15 @@ public static class Scene0
 		Ingredient(window.m_Container_3Ingredients, window.m_Container_3Ingredients_I1);
 		Ingredient(window.m_Container_3Ingredients, window.m_Container_3Ingredients_I2);
 		Ingredient(window.m_Container_3Ingredients, window.m_Container_3Ingredients_I3);
+		// Labels and icons sit in the parts that the window shows and hides.
+		window.m_Container_0Ingredient_Product.transform.SetParent(window.m_Container_0Ingredient.transform, false);
+		window.m_Container_1Ingredient_Product.transform.SetParent(window.m_Container_1Ingredient.transform, false);
+		window.m_Container_2Ingredients_Product.transform.SetParent(window.m_Container_2Ingredients.transform, false);
+		window.m_Container_3Ingredients_Product.transform.SetParent(window.m_Container_3Ingredients.transform, false);
+		window.m_ProductSalesPrice.transform.SetParent(window.m_SalePriceInlay, false);
+		window.m_ProductProductionTime.transform.SetParent(window.m_ProductionTimeInlay, false);
+		window.m_UnlockPrice.transform.SetParent(window.m_UnlockInlay.transform, false);
+		window.m_AutomationPrice.transform.SetParent(window.m_AutomationButton.transform, false);
 		Link(go);
 		go.SetActive(true);
 		return go;
@@ -235,8 +330,7 @@ public static class Scene0
 			GameObject child = new GameObject(name + i);
 			child.transform.SetParent(owner.transform, false);
 			children[i] = child.AddComponent<T>();
-			if (children[i] is UITweener tween)
-				tween.enabled = false;
+			Link(child);
 		}
 		return children;
 	}

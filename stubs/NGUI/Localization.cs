@@ -30,15 +30,14 @@ public static class Localization
 		}
 	}
 
-	// The text in the current language (the first column's when that cell is empty), or the key itself when missing.
+	// The text in the current language, or the key itself when missing.
 	public static string Get(string key)
 	{
 		Load();
 		string[] texts;
 		if (key == null || !s_Texts.TryGetValue(key, out texts))
 			return key;
-		string text = s_Index < texts.Length ? texts[s_Index] : "";
-		return text.Length == 0 && texts.Length > 0 ? texts[0] : text;
+		return s_Index < texts.Length ? texts[s_Index] : "";
 	}
 
 	public static string Get(string key, bool warnIfMissing) { return Get(key); }

@@ -314,7 +314,7 @@ namespace UnityEngine
 				Dictionary<Object, Object> map = new Dictionary<Object, Object>();
 				copy = Clone(source, map);
 				foreach (KeyValuePair<Object, Object> pair in map)
-					if (pair.Key is Component from)
+					if (pair.Key is Component from && !(from is Transform))
 						CopyFields(from, (Component)pair.Value, map);
 			}
 			if (!ReferenceEquals(parent, null))
