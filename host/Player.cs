@@ -104,11 +104,17 @@ public class Player
 					continue;
 				string path = Engine.PathOf(go);
 				UILabel label = go.GetComponent<UILabel>();
-				if (label != null && !string.IsNullOrEmpty(label.text))
+				if (label != null && label.enabled && !string.IsNullOrEmpty(label.text))
 					text.AppendLine(path + ": " + label.text.Replace("\n", " / "));
 				UISprite sprite = go.GetComponent<UISprite>();
-				if (sprite != null && !string.IsNullOrEmpty(sprite.spriteName))
+				if (sprite != null && sprite.enabled && !string.IsNullOrEmpty(sprite.spriteName))
 					text.AppendLine(path + " [" + sprite.spriteName + "]");
+				UITexture texture = go.GetComponent<UITexture>();
+				if (texture != null && texture.mainTexture != null)
+					text.AppendLine(path + " [" + texture.mainTexture.name + "]");
+				UnityEngine.UI.Text debugText = go.GetComponent<UnityEngine.UI.Text>();
+				if (debugText != null && debugText.text.Length > 0)
+					text.AppendLine(path + ": " + debugText.text.Replace("\n", " / "));
 				UIToggle toggle = go.GetComponent<UIToggle>();
 				if (toggle != null)
 					text.AppendLine(path + " (" + (toggle.value ? "on" : "off") + ")");

@@ -20,6 +20,12 @@ public class DailyPunchCard : MonoBehaviour
 	int				m_HeldStampLevel;
 	DateTime		m_HeldLastVisit;
 
+	// The saved card, so that the debug window on the main menu shows and sets the saved level
+	void Start()
+	{
+		LoadPrincess(ref SaveGame.saveGame);
+	}
+
 	public int GetPrincessLevel()
 	{
 		return m_StampLevel;
@@ -110,5 +116,7 @@ public class DailyPunchCard : MonoBehaviour
 	public void Debug_SetStampLevel(int level)
 	{
 		m_StampLevel = Mathf.Clamp(level, 0, kMaxStampLevel);
+		SavePrincess(ref SaveGame.saveGame);
+		SaveGame.saveGame.playerData_LowFrequency.Save();
 	}
 }

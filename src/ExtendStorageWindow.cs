@@ -80,9 +80,8 @@ public class ExtendStorageWindow : MonoBehaviour
 
 		if(price <= money)
 		{
-			// The goal uses a fixed 50 times the modifier, not m_StoragePerExtension, and it is
-			// taken before BuyStorage changes the storage.
-			m_GoalAmount = Gameplay.Instance.GetStorage() + Mathf.RoundToInt( 50 * Gameplay.Instance.GetStorageModifier() );
+			// The goal is taken before BuyStorage changes the storage.
+			m_GoalAmount = Gameplay.Instance.GetStorage() + Mathf.RoundToInt( Gameplay.Instance.m_StoragePerExtension * Gameplay.Instance.GetStorageModifier() );
 			Gameplay.Instance.BuyStorage();
 
 			//update the price label

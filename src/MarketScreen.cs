@@ -241,8 +241,7 @@ public class MarketScreen : GameScreen
 	}
 
 	/// <summary>
-	/// Unlocking only asks for a refresh; m_Locked is never cleared here, so once locked, product
-	/// rows stay frozen to UpdateMoneyAndStorageDisplay.
+	/// Unlocking clears the lock and asks for a refresh of the product rows.
 	/// </summary>
 	public void LockUpdate(bool locked)
 	{
@@ -253,6 +252,7 @@ public class MarketScreen : GameScreen
 		}
 		else
 		{
+			m_Locked		= false;
 			m_NeedsUpdate	= true;
 		}
 	}

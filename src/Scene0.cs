@@ -119,7 +119,7 @@ public static class Scene0
 		Resources.Register("Game/InternetReachability", () => Wired("InternetReachability", null, typeof(InternetReachabilityVerifier)));
 		Resources.Register("Game/Location", () => Wired("Location", null, typeof(Location)));
 		Resources.Register("Particles/BuildingUnlockFX", () => Wired("BuildingUnlockFX", null, typeof(RenderQueueModifier), typeof(ParticleSystem)));
-		Resources.Register("UIElements/TreasureChest", () => Wired("TreasureChest", null, typeof(UISprite), typeof(TreasureChest)));
+		Resources.Register("UIElements/TreasureChest", TreasureChestPrefab);
 		Resources.Register("UIElements/RewardPopup2D", () => Popup("RewardPopup2D"));
 		Resources.Register("UIElements/TreasureChestRewardPopup2D", () => Popup("TreasureChestRewardPopup2D"));
 		Resources.Register("UIElements/MarketProductButton", MarketProductButtonPrefab);
@@ -140,14 +140,21 @@ public static class Scene0
 		Resources.Register("Screens/MoreGames", () => Wired("MoreGamesScreen", null, typeof(MoreGamesScreen)));
 
 		Resources.Register("Windows/BuyLocationWindow", BuyLocationWindowPrefab);
-		foreach (Type window in new[] { typeof(ConfirmationWindow), typeof(ExtendStorageWindow), typeof(RateAppWindow),
-			typeof(RefreshAllInfoWindow), typeof(DebugWindow), typeof(QuestInfoWindow), typeof(BoostInfoWindow),
+		foreach (Type window in new[] { typeof(ConfirmationWindow), typeof(ExtendStorageWindow),
+			typeof(DebugWindow), typeof(QuestInfoWindow), typeof(BoostInfoWindow),
 			typeof(TutorialWindow), typeof(HelpWindow) })
 		{
 			Type type = window;
 			Resources.Register("Windows/" + type.Name, () => Wired(type.Name, null, type));
 		}
 		Resources.Register("Windows/BuildingInfoWindow", BuildingInfoWindowPrefab);
+		Resources.Register("Windows/RefreshAllInfoWindow", () =>
+		{
+			GameObject go = Wired("RefreshAllInfoWindow", null, typeof(RefreshAllInfoWindow));
+			New("InfoLabel", go.transform).AddComponent<UILabel>().gameObject.AddComponent<UILocalize>().key = "RefreshAll_Info";
+			return go;
+		});
+		Resources.Register("Windows/RateAppWindow", RateAppWindowPrefab);
 		Resources.Register("Windows/HelpArrow", HelpArrowPrefab);
 		Resources.Register("Windows/ResetGameWindow", ResetGameWindowPrefab);
 		Resources.Register("Windows/BoostConfirmationWindow", BoostConfirmationWindowPrefab);
@@ -219,11 +226,28 @@ public static class Scene0
 		return go;
 	}
 
+	// The window's question, a localized label
+	static GameObject RateAppWindowPrefab()
+	{
+		GameObject go = Wired("RateAppWindow", null, typeof(RateAppWindow));
+		New("m_Text", go.transform).AddComponent<UILabel>().gameObject.AddComponent<UILocalize>().key = "RateApp_Text";
+		return go;
+	}
+
 	static GameObject HelpArrowPrefab()
 	{
 		GameObject go = Wired("HelpArrow", null, typeof(UIWidget), typeof(HelpArrow));
 		go.GetComponent<HelpArrow>().m_Arrow.gameObject.AddComponent<UISprite>().spriteName = "help_arrow";
 		return go;
+	}
+
+	// The closed and the opened chest, each a sprite that shows which one is up.
+	static GameObject TreasureChestPrefab()
+	{
+		TreasureChest chest = Wired("TreasureChest", null, typeof(UISprite), typeof(TreasureChest)).GetComponent<TreasureChest>();
+		chest.m_ClosedChest.AddComponent<UISprite>().spriteName = "chest_closed";
+		chest.m_OpenedChest.AddComponent<UISprite>().spriteName = "chest_open";
+		return chest.gameObject;
 	}
 
 	static GameObject Popup(string name)
@@ -240,9 +264,15 @@ public static class Scene0
 		GameObject go = New("MarketProductButton", null);
 		MarketProductButton button = go.AddComponent<MarketProductButton>();
 		button.m_SliderThumb.gameObject.AddComponent<BoxCollider>();
+		button.m_SliderThumb.gameObject.AddComponent<UIWidget>();
 		button.m_SaleSlider.gameObject.AddComponent<UIWidget>();
 		button.m_SellButtons = Children<UIButton>(button, "SellButton", 4);
 		button.m_SellButtons_Access = Children<UAP_BaseElement>(button, "SellButton_Access", 4);
+		// As Init labels them: 0 sells all, 1 fifty, 2 ten, 3 one (the int is passed but unused).
+		EventDelegate.Add(button.m_SellButtons[0].onClick, button.OnSellAll);
+		OnClick(button.m_SellButtons[1].gameObject, button, "OnSellFifty", 50);
+		OnClick(button.m_SellButtons[2].gameObject, button, "OnSellTen", 10);
+		OnClick(button.m_SellButtons[3].gameObject, button, "OnSellOne", 1);
 		EventDelegate.Add(button.m_SaleSlider.onChange, button.SliderMoved);
 		Link(go);
 		go.SetActive(true);

@@ -283,8 +283,11 @@ public class ScreenSystem : MonoBehaviour
 	// One arrow at a time, placed under the object it points at; hiding fades it out.
 	public static GameObject ShowHelpArrow(bool show, Vector2 pos, float angle, GameObject parent)
 	{
-		if (Instance.m_HelpArrow != null)
+		// An arrow on a hidden screen cannot fade out, so it goes at once.
+		if (Instance.m_HelpArrow != null && Instance.m_HelpArrow.gameObject.activeInHierarchy)
 			Instance.m_HelpArrow.Hide();
+		else if (Instance.m_HelpArrow != null)
+			Destroy(Instance.m_HelpArrow.gameObject);
 		Instance.m_HelpArrow = null;
 		if (!show)
 			return null;
