@@ -55,13 +55,6 @@ public class BoostBase
 	public Database.Products m_Product = Database.Products.None;
 	public int m_Value;
 
-	public bool IsFlatReward()
-	{
-		return m_RewardType == RewardType.ProductionOutput || m_RewardType == RewardType.AutomationDuration
-			|| m_RewardType == RewardType.RecipeCost || m_RewardType == RewardType.QuickBoostSlot
-			|| m_RewardType == RewardType.RefreshAll;
-	}
-
 	/// <summary>
 	/// The factor a percentage reward applies: 1 is no change, above 1 raises, below 1 lowers
 	/// (costs, production time). 20 gives 1.2 for SalesPrice, 0.8 for BuildingCosts and 1/1.2

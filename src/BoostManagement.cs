@@ -14,18 +14,8 @@ public class BoostManagement : MonoBehaviour
 	// The grandfathered quests, gathered by CalculateAllModifiers
 	private List<BoostBase> m_Upgrades = new List<BoostBase>();
 
-	private bool m_AllSlotsUnlocked = false;
-
 	void Awake()
 	{
-		CreateSlots();
-	}
-
-	private void CreateSlots()
-	{
-		if(m_BoostSlots != null)
-			return;
-
 		m_BoostSlots = new QuickBoostSlot[kSlotCount];
 		for(int i = 0; i < kSlotCount; ++i)
 		{
@@ -37,7 +27,6 @@ public class BoostManagement : MonoBehaviour
 
 	public QuickBoostSlot GetBoostSlot(int index)
 	{
-		CreateSlots();
 		if(index < 0 || index >= kSlotCount)
 			return null;
 		return m_BoostSlots[index];
@@ -45,7 +34,6 @@ public class BoostManagement : MonoBehaviour
 
 	public void UpdateQuickBoosts(float deltaTime)
 	{
-		CreateSlots();
 		foreach(QuickBoostSlot slot in m_BoostSlots)
 		{
 			slot.UpdateQuickBoost(deltaTime);
@@ -57,10 +45,9 @@ public class BoostManagement : MonoBehaviour
 	/// </summary>
 	public bool IsBoostAvailable()
 	{
-		int count = Mathf.Min(Gameplay.Instance.GetQuickBoostSlotCount(), kSlotCount);
-		for(int i = 0; i < count; ++i)
+		for(int i = 0; i < Gameplay.Instance.GetQuickBoostSlotCount(); ++i)
 		{
-			if(GetBoostSlot(i).GetQuickBoost() == null)
+			if(m_BoostSlots[i].GetQuickBoost() == null)
 				return true;
 		}
 		return false;
@@ -88,7 +75,6 @@ public class BoostManagement : MonoBehaviour
 	private List<BoostBase> GetActiveRewards()
 	{
 		List<BoostBase> rewards = new List<BoostBase>(m_Upgrades);
-		CreateSlots();
 		foreach(QuickBoostSlot slot in m_BoostSlots)
 		{
 			QuickBoost boost = slot.GetQuickBoost();
@@ -111,10 +97,8 @@ public class BoostManagement : MonoBehaviour
 		float modifier = 1f;
 		foreach(BoostBase reward in GetActiveRewards())
 		{
-			if(reward.m_RewardType != type || reward.IsFlatReward())
-				continue;
-
-			if(reward.m_Location == location || (includeGeneral && reward.m_Location == Database.LocationTypes.None))
+			if(reward.m_RewardType == type
+				&& (reward.m_Location == location || (includeGeneral && reward.m_Location == Database.LocationTypes.None)))
 			{
 				modifier *= reward.GetMultiplier();
 			}
@@ -140,13 +124,10 @@ public class BoostManagement : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Slots beyond the first: one per grandfathered QuickBoostSlot reward, all once unlocked.
+	/// Slots beyond the first: one per grandfathered QuickBoostSlot reward.
 	/// </summary>
 	public int GetExtraQuickBoostSlots()
 	{
-		if(m_AllSlotsUnlocked)
-			return kSlotCount - 1;
-
 		int extra = 0;
 		foreach(BoostBase reward in m_Upgrades)
 		{
@@ -158,9 +139,9 @@ public class BoostManagement : MonoBehaviour
 		return Mathf.Min(extra, kSlotCount - 1);
 	}
 
+	// Nothing to do: once ad-free, Gameplay.GetQuickBoostSlotCount gives every slot itself
 	public void UnlockAllBoostSlots()
 	{
-		m_AllSlotsUnlocked = true;
 	}
 
 	public bool HasRefreshAllUnlocked(Database.LocationTypes location)
@@ -181,7 +162,6 @@ public class BoostManagement : MonoBehaviour
 
 	public void Save(ref SaveGame saveGame)
 	{
-		CreateSlots();
 		saveGame.boostData.m_BoostSlots.Clear();
 		foreach(QuickBoostSlot slot in m_BoostSlots)
 		{
@@ -191,7 +171,6 @@ public class BoostManagement : MonoBehaviour
 
 	public void LoadBoostSlots(ref SaveGame saveGame)
 	{
-		CreateSlots();
 		List<SaveGame.BoostSlotData> slots = saveGame.boostData.m_BoostSlots;
 		for(int i = 0; i < kSlotCount && i < slots.Count; ++i)
 		{
@@ -201,7 +180,6 @@ public class BoostManagement : MonoBehaviour
 
 	public void LoadBoostSlots_Legacy()
 	{
-		CreateSlots();
 		for(int i = 0; i < kSlotCount; ++i)
 		{
 			m_BoostSlots[i].LoadBoostSlot_Legacy(i);

@@ -11,7 +11,6 @@ public class BoostsScreen : GameScreen
 	/// </summary>
 	public static int CurrentSlotIndex = -1;
 
-	public TweenAlpha m_FadeInTween;
 	public TweenAlpha m_FadeOutTween;
 
 	public UIGrid m_BoostGrid;
@@ -29,15 +28,17 @@ public class BoostsScreen : GameScreen
 		GameWorld.Show(false);
 		BottomMenu.SetScreenName(Localization.Get("Quick_Boosts"));
 
-		// One entry per boost, except those already running in a slot
+		// One entry per boost, except those already running in a slot; tapping it picks the boost
 		foreach(QuickBoost boost in Database.Instance.GetQuickBoosts())
 		{
 			if(IsBoostRunning(boost))
 				continue;
 
-			GameObject entry = new GameObject(boost.m_ID);
-			entry.transform.SetParent(m_BoostGrid.transform, false);
-			entry.AddComponent<BoostListEntry>().Init(boost);
+			GameObject go = NGUITools.AddChild(m_BoostGrid.gameObject, null);
+			go.name = boost.m_ID;
+			BoostListEntry entry = go.AddComponent<BoostListEntry>();
+			entry.Init(boost);
+			EventDelegate.Add(go.AddComponent<UIButton>().onClick, entry.BoostSlected);
 		}
 		m_BoostGrid.Reposition();
 

@@ -73,11 +73,6 @@ public class Building : MonoBehaviour
 	/// </summary>
 	public static int SaveFromCloudString(Database.LocationTypes location, int index, ref string data)
 	{
-		if (data.Length < 2)
-		{
-			return 0;
-		}
-
 		Database.Products product = Gameplay.GetProductFromCloudSaveID(Gameplay.RemoveSubstring(0, 1, ref data)[0]);
 		bool isMachine = Gameplay.RemoveSubstring(0, 1, ref data) == "1";
 

@@ -16,10 +16,6 @@ public class DailyPunchCard : MonoBehaviour
 	// DateTime.MinValue means she has never been visited, so she can be visited now
 	DateTime		m_LastVisit				= DateTime.MinValue;
 
-	// Kept across a reset
-	int				m_HeldStampLevel;
-	DateTime		m_HeldLastVisit;
-
 	// The saved card, so that the debug window on the main menu shows and sets the saved level
 	void Start()
 	{
@@ -97,17 +93,14 @@ public class DailyPunchCard : MonoBehaviour
 		m_LastVisit		= DateTime.MinValue;
 	}
 
-	// A reset wipes the save game, so the card is held before and written back after it
+	// A reset wipes the save game but not this card, so there is nothing to hold; SaveHeldTimeStamp
+	// writes the card back into the wiped save
 	public void HoldCurrentTimeStamp()
 	{
-		m_HeldStampLevel	= m_StampLevel;
-		m_HeldLastVisit		= m_LastVisit;
 	}
 
 	public void SaveHeldTimeStamp(ref SaveGame saveGame)
 	{
-		m_StampLevel	= m_HeldStampLevel;
-		m_LastVisit		= m_HeldLastVisit;
 		SavePrincess(ref saveGame);
 	}
 

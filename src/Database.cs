@@ -3,9 +3,10 @@ using System;
 using System.Collections.Generic;
 
 /// <summary>
-/// The game's tables: locations, products, recipes, prices and homestead levels. It lives on the
-/// prefab "Game/Database", which Gameplay instantiates in OnEnable. Prices include the boost,
-/// upgrade and princess modifiers, so callers use them as they are.
+/// The game's tables: locations, products, recipes, prices, homestead levels, quick boosts and
+/// quests. It lives on the prefab "Game/Database", which Gameplay instantiates in OnEnable. Prices
+/// (but a location's) and production times include the boost, upgrade and princess modifiers, so
+/// callers use them as they are.
 /// </summary>
 public class Database : MonoBehaviour
 {
@@ -216,13 +217,10 @@ public class Database : MonoBehaviour
 
 	/// <summary>
 	/// The location's own modifier times the general one (LocationTypes.None), as UpgradesScreen
-	/// shows them. 1 when there is no BoostManagement.
+	/// shows them.
 	/// </summary>
 	private static float GetModifier(BoostBase.RewardType type, LocationTypes location)
 	{
-		if (Gameplay.Instance == null || Gameplay.Instance.m_BoostsAndUpgrades == null)
-			return 1f;
-
 		BoostManagement boosts = Gameplay.Instance.m_BoostsAndUpgrades;
 		float modifier = boosts.GetPercentageModifier(type, LocationTypes.None, false);
 		if (location != LocationTypes.None)
@@ -319,13 +317,9 @@ public class Database : MonoBehaviour
 		if (data == null || data.m_RecipePrice == 0)
 			return 0;
 
-		int discount = 0;
-		if (Gameplay.Instance != null && Gameplay.Instance.m_BoostsAndUpgrades != null)
-		{
-			discount = Gameplay.Instance.m_BoostsAndUpgrades.GetFlatModifier(BoostBase.RewardType.RecipeCost, product)
-				+ Gameplay.Instance.m_BoostsAndUpgrades.GetFlatModifier(BoostBase.RewardType.RecipeCost, Products.None);
-		}
-		discount = Mathf.Min(Mathf.Max(discount, 0), 100);
+		BoostManagement boosts = Gameplay.Instance.m_BoostsAndUpgrades;
+		int discount = boosts.GetFlatModifier(BoostBase.RewardType.RecipeCost, product) + boosts.GetFlatModifier(BoostBase.RewardType.RecipeCost, Products.None);
+		discount = Mathf.Min(discount, 100);
 
 		return (uint)RoundPrice(Mathf.RoundToInt(data.m_RecipePrice * ((100 - discount) / 100f)), true);
 	}
@@ -339,16 +333,13 @@ public class Database : MonoBehaviour
 		if (data == null)
 			return 0;
 
-		float modifier = GetModifier(BoostBase.RewardType.SalesPrice, data.m_Location);
-		if (Gameplay.Instance != null && Gameplay.Instance.m_DailyPunchCard != null)
-			modifier *= Gameplay.Instance.m_DailyPunchCard.GetPunchCardRewardModifier();
+		float modifier = GetModifier(BoostBase.RewardType.SalesPrice, data.m_Location) * Gameplay.Instance.m_DailyPunchCard.GetPunchCardRewardModifier();
 
 		return (uint)Mathf.Max(Mathf.RoundToInt(data.m_SalePrice * modifier), 1);
 	}
 
 	public HomesteadLevels GetHomesteadLevelPrice(int level)
 	{
-		level = Mathf.Min(Mathf.Max(level, 0), sHomesteadLevels.Length - 1);
 		return sHomesteadLevels[level];
 	}
 
@@ -415,10 +406,7 @@ public class Database : MonoBehaviour
 	/// </summary>
 	public int GetAutomationDurationInSecs()
 	{
-		int extraMinutes = 0;
-		if (Gameplay.Instance != null && Gameplay.Instance.m_BoostsAndUpgrades != null)
-			extraMinutes = Gameplay.Instance.m_BoostsAndUpgrades.GetFlatModifier(BoostBase.RewardType.AutomationDuration, Products.None);
-
+		int extraMinutes = Gameplay.Instance.m_BoostsAndUpgrades.GetFlatModifier(BoostBase.RewardType.AutomationDuration, Products.None);
 		return m_AutomationDurationInSecs + extraMinutes * 60;
 	}
 
@@ -469,34 +457,22 @@ public class Database : MonoBehaviour
 
 	private static BoostBase.SRequirement Own(LocationTypes location)
 	{
-		BoostBase.SRequirement requirement = new BoostBase.SRequirement();
-		requirement.m_Requirement = BoostBase.RequirementType.HaveDepartment;
-		requirement.m_Department = location;
-		return requirement;
+		return new BoostBase.SRequirement { m_Requirement = BoostBase.RequirementType.HaveDepartment, m_Department = location };
 	}
 
 	private static BoostBase.SRequirement Recipe(Products product)
 	{
-		BoostBase.SRequirement requirement = new BoostBase.SRequirement();
-		requirement.m_Requirement = BoostBase.RequirementType.HaveRecipe;
-		requirement.m_Product = product;
-		return requirement;
+		return new BoostBase.SRequirement { m_Requirement = BoostBase.RequirementType.HaveRecipe, m_Product = product };
 	}
 
 	private static BoostBase.SRequirement Count(BoostBase.RequirementType type, int value)
 	{
-		BoostBase.SRequirement requirement = new BoostBase.SRequirement();
-		requirement.m_Requirement = type;
-		requirement.m_Value = value;
-		return requirement;
+		return new BoostBase.SRequirement { m_Requirement = type, m_Value = value };
 	}
 
 	private static BoostBase.SRequirement Completed(Quest quest)
 	{
-		BoostBase.SRequirement requirement = new BoostBase.SRequirement();
-		requirement.m_Requirement = BoostBase.RequirementType.QuestCompleted;
-		requirement.m_Quest = quest;
-		return requirement;
+		return new BoostBase.SRequirement { m_Requirement = BoostBase.RequirementType.QuestCompleted, m_Quest = quest };
 	}
 
 	private static void AddQuest(List<Quest> quests, BoostBase.RewardType reward, LocationTypes location, Products product, int value,

@@ -15,9 +15,6 @@ public static class GameAudio
 	public static void EnableMusic(bool enable)
 	{
 		m_MusicEnabled = enable;
-		if (m_Music == null)
-			return;
-
 		if (enable)
 			m_Music.Play();
 		else

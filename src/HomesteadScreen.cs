@@ -12,8 +12,7 @@ public class HomesteadScreen : GameScreen
 	public UILabel		m_PriceLabel;
 	public UIButton		m_BuildButton;
 
-	private ScreenSystem.ScreenId	m_NextScreen		= ScreenSystem.ScreenId.None;
-	private float					m_UpdateTimer		= 0f;
+	private float		m_UpdateTimer	= 0f;
 
 	public override void Start()
 	{
@@ -38,7 +37,7 @@ public class HomesteadScreen : GameScreen
 	{
 		// Storage changes while the screen is open, so affordability is checked now and then
 		m_UpdateTimer -= Time.deltaTime;
-		if(m_UpdateTimer < 0f && Gameplay.Instance != null)
+		if(m_UpdateTimer < 0f)
 		{
 			m_UpdateTimer = 0.5f;
 			UpdateDisplay();
@@ -47,14 +46,12 @@ public class HomesteadScreen : GameScreen
 
 	public void GoToNextScreen()
 	{
-		ScreenSystem.SwitchToScreen(m_NextScreen, null);
+		ScreenSystem.SwitchToScreen(ScreenSystem.ScreenId.MapView, null);
 	}
 
 	public override void OnBack()
 	{
 		ScreenSystem.CloseOpenWindows();
-
-		m_NextScreen	= ScreenSystem.ScreenId.MapView;
 
 		m_FadeOutTween.ResetToBeginning();
 		m_FadeOutTween.PlayForward();
@@ -62,14 +59,10 @@ public class HomesteadScreen : GameScreen
 		GameWorld.Show(true);
 	}
 
+	// UnlockNextLevel builds only what the player can afford
 	public void OnBuildNextLevel()
 	{
-		Homestead homestead = Gameplay.Instance.m_Homestead;
-		if(homestead.CanPlayerAffordBuildout())
-		{
-			homestead.UnlockNextLevel();
-		}
-
+		Gameplay.Instance.m_Homestead.UnlockNextLevel();
 		UpdateDisplay();
 	}
 

@@ -72,7 +72,7 @@ public static class HumanFriendlyInteger
 		return result.Length > 0 ? result + " " + rest : rest;
 	}
 
-	// A final one is "eins" ("hunderteins"), otherwise "ein" ("eintausend", "einundzwanzig")
+	// A final one is "eins" ("einhunderteins"), otherwise "ein" ("eintausend", "einundzwanzig")
 	static string Below1000_German(int number, bool final)
 	{
 		string result = "";

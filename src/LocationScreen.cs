@@ -26,13 +26,12 @@ public class LocationScreen : GameScreen
 	public UILabel				m_LocationStatsLabel;
 	public UIGrid				m_BuildingGrid;
 	public UIButton				m_RefreshAllButton;
-	public AddBuildingButton	m_AddBuildingButton;
 
 	public List<BuildingEntry>	m_AllBuildings	= new List<BuildingEntry>();
 
 	private Database.LocationTypes	m_LocationType;
 	private Location				m_Location;
-	private ScreenSystem.ScreenId	m_NextScreen	= ScreenSystem.ScreenId.None;
+	private AddBuildingButton		m_AddBuildingButton;
 	private float					m_UpdateTimer	= 0f;
 
 	public override void Start()
@@ -54,13 +53,10 @@ public class LocationScreen : GameScreen
 
 		EventDelegate.Add(m_RefreshAllButton.onClick, OnRefreshAll);
 
-		if(m_AddBuildingButton == null)
-		{
-			GameObject go = NGUITools.AddChild(gameObject, null);
-			go.name = "AddBuildingButton";
-			m_AddBuildingButton = go.AddComponent<AddBuildingButton>();
-			m_AddBuildingButton.m_NoMoneyTweenJiggle.enabled = false;
-		}
+		GameObject go = NGUITools.AddChild(gameObject, null);
+		go.name = "AddBuildingButton";
+		m_AddBuildingButton = go.AddComponent<AddBuildingButton>();
+		m_AddBuildingButton.m_NoMoneyTweenJiggle.enabled = false;
 		EventDelegate.Add(m_AddBuildingButton.m_BuyButton.onClick, m_AddBuildingButton.AddBuilding);
 		m_AddBuildingButton.Init(BuyBuilding, m_LocationType);
 
@@ -74,7 +70,7 @@ public class LocationScreen : GameScreen
 	{
 		// The state labels show running times, so they are refreshed a few times a second
 		m_UpdateTimer -= Time.deltaTime;
-		if(m_UpdateTimer < 0f && m_Location != null)
+		if(m_UpdateTimer < 0f)
 		{
 			m_UpdateTimer = 0.25f;
 			UpdateProductionInfo();
@@ -88,14 +84,12 @@ public class LocationScreen : GameScreen
 
 	public void GoToNextScreen()
 	{
-		ScreenSystem.SwitchToScreen(m_NextScreen, null);
+		ScreenSystem.SwitchToScreen(ScreenSystem.ScreenId.MapView, null);
 	}
 
 	public override void OnBack()
 	{
 		ScreenSystem.CloseOpenWindows();
-
-		m_NextScreen	= ScreenSystem.ScreenId.MapView;
 
 		m_FadeOutTween.ResetToBeginning();
 		m_FadeOutTween.PlayForward();
@@ -114,7 +108,7 @@ public class LocationScreen : GameScreen
 	public void OnWorkBuilding(int index)
 	{
 		Building building = m_Location.GetBuilding(index);
-		if(building == null || !building.IsManual())
+		if(!building.IsManual())
 		{
 			return;
 		}

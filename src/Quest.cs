@@ -115,7 +115,7 @@ public class Quest : BoostBase
 
 	/// <summary>
 	/// Summed over the requirements: the count for the Min* ones, 0 or 1 for the others. A done
-	/// quest shows as complete even if, say, the counters were reset since.
+	/// quest shows as complete whatever the counters say now.
 	/// </summary>
 	private void GetProgress(out int current, out int target)
 	{

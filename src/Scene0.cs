@@ -386,12 +386,9 @@ public static class Scene0
 				UITweener tween = field == null ? null : field.GetValue(script) as UITweener;
 				if (tween == null)
 					continue;
-				for (int i = 1; i < link.Length; i++)
-					if (script.GetType().GetMethod(link[i], Type.EmptyTypes) != null)
-					{
-						tween.onFinished.Add(new EventDelegate(script, link[i]));
-						break;
-					}
+				string method = Array.Find(link, name => script.GetType().GetMethod(name, Type.EmptyTypes) != null);
+				if (method != null && !tween.onFinished.Exists(call => call.target == script && call.methodName == method))
+					tween.onFinished.Add(new EventDelegate(script, method));
 			}
 	}
 }

@@ -6,7 +6,6 @@ using P = Database.Products;
 // Issue 7: selling at the market, extending storage, the treasure chest and the homestead.
 public class MarketTests
 {
-	const string Map = "UIRoot/GameWorld/m_Container/m_MapScrollView/m_MapTexture/";
 	const string Market = "UIRoot/ScreenSystem/MarketScreen";
 	const string Row = Market + "/m_ProductGrid/MarketProductButton";
 	const string Storage = "UIRoot/ScreenSystem/ExtendStorageWindow";
@@ -17,7 +16,7 @@ public class MarketTests
 	{
 		Player player = Play.NewGame(name);
 		Gameplay.Instance.AddProduct(P.Logs, logs);
-		player.Tap(Map + "City/m_EnterLocationButton", null, null);
+		player.Tap(Play.Map + "City/m_EnterLocationButton", null, null);
 		player.Command("wait 1");
 		return player;
 	}
@@ -25,7 +24,7 @@ public class MarketTests
 	static Player EnterHomestead(string name)
 	{
 		Player player = Play.NewGame(name);
-		player.Tap(Map + "Homestead/m_EnterLocationButton", null, null);
+		player.Tap(Play.Map + "Homestead/m_EnterLocationButton", null, null);
 		return player;
 	}
 
@@ -143,14 +142,14 @@ public class MarketTests
 		Player player = Play.NewGame("chest");
 		Assert.InRange(Gameplay.Instance.m_ChestTimer, 290f, 420f);
 		Wait(player, Gameplay.Instance.m_ChestTimer + 1f);
-		Assert.Contains(Map + "TreasureChest/m_ClosedChest [chest_closed]", player.Show());
+		Assert.Contains(Play.Map + "TreasureChest/m_ClosedChest [chest_closed]", player.Show());
 		player.Command("wait 65");
 		Assert.DoesNotContain("TreasureChest", player.Show());
 
 		Wait(player, Gameplay.Instance.m_ChestTimer + 1f);
-		player.Tap(Map + "TreasureChest", null, null);
+		player.Tap(Play.Map + "TreasureChest", null, null);
 		ulong gold = Gameplay.Instance.GetMoney() - 1000;
-		Assert.InRange(gold, 850ul, 1150ul);
+		Assert.InRange(gold, 850ul, 1200ul); // 85-115% of 1000, rounded up to two digits
 		Assert.Equal(1, Gameplay.Instance.GetTreasureChestFoundCount());
 		player.Command("wait 3");
 		string screen = player.Show();
@@ -179,14 +178,10 @@ public class MarketTests
 
 		player.Tap("UIRoot/BottomMenu", "OnBack", null);
 		player.Command("wait 2");
-		player.Tap(Map + "Castle/m_EnterLocationButton", null, null);
+		player.Tap(Play.Map + "Castle/m_EnterLocationButton", null, null);
 		player.Tap("UIRoot/ScreenSystem/QuestsScreen", "GoToResetProgress", null);
-		player.Tap("UIRoot/ScreenSystem/ResetGameWindow", "OnOKClicked", null);
-		player.Tap("UIRoot/ScreenSystem/ConfirmationWindow", "OnOK", null);
-		player.Command("wait 6");
-		player.Tap("UIRoot/ScreenSystem/RestartRewardsScreen", "OkButton", null);
-		player.Command("wait 2");
-		player.Tap("UIRoot/ScreenSystem/MainMenu", "OnPlay", null);
+		Play.ConfirmReset(player);
+		player.Tap(Play.Menu, "OnPlay", null);
 		Assert.Equal(0, Gameplay.Instance.m_Homestead.GetCurrentLevel());
 		Assert.Contains("UIRoot/TopMenu/m_StorageLabel: 0/110", player.Show());
 	}

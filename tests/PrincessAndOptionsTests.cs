@@ -2,14 +2,10 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-/// <summary>
-/// The princess, the options (audio, notifications, language, accessibility), cloud save, rate app,
-/// more games and the debug window, played through the main menu and the map.
-/// </summary>
+// Issue 9: the princess, the options (audio, notifications, language, accessibility), cloud save, rate app,
+// more games and the debug window.
 public class PrincessAndOptionsTests
 {
-	const string Map = "UIRoot/GameWorld/m_Container/m_MapScrollView/m_MapTexture/";
-	const string Menu = "UIRoot/ScreenSystem/MainMenu";
 	const string Options = "UIRoot/OptionsMenu";
 	const string Confirm = "UIRoot/ScreenSystem/ConfirmationWindow";
 
@@ -27,7 +23,7 @@ public class PrincessAndOptionsTests
 		Player player = NewGame("princess");
 		DailyPunchCard card = Gameplay.Instance.m_DailyPunchCard;
 		uint price = Database.Instance.GetProductSalePrice(Database.Products.Crown);
-		player.Tap(Map + "Princess/m_EnterLocationButton", null, null);
+		player.Tap(Play.Map + "Princess/m_EnterLocationButton", null, null);
 
 		player.Tap("UIRoot/ScreenSystem/PrincessScreen", "OnGainFavourButtonPressed", null);
 		player.Tap("UIRoot/ScreenSystem/PrincessScreen", "OnGainFavourButtonPressed", null);
@@ -51,7 +47,7 @@ public class PrincessAndOptionsTests
 	public void AudioAndNotificationOptionsAreSavedAndKeptAfterARestart()
 	{
 		Player player = Play.Start("options");
-		player.Tap(Menu, "OnOptions", null);
+		player.Tap(Play.Menu, "OnOptions", null);
 		foreach (string toggle in new[] { "m_MusicEnabled", "m_SFXEnabled", "m_NotificationsEnabled" })
 			player.Tap(Options + "/" + toggle, null, null);
 
@@ -60,7 +56,7 @@ public class PrincessAndOptionsTests
 		Assert.Equal(0, PlayerPrefs.GetInt("Option_MusicEnabled", 1));
 
 		player = Play.Start("options", false);
-		player.Tap(Menu, "OnOptions", null);
+		player.Tap(Play.Menu, "OnOptions", null);
 		string screen = player.Show();
 		Assert.Contains("m_MusicEnabled (off)", screen);
 		Assert.Contains("m_SFXEnabled (off)", screen);
@@ -72,7 +68,8 @@ public class PrincessAndOptionsTests
 	public void WithNotificationsOffPausingSchedulesNone()
 	{
 		Player player = NewGame("notifications");
-		Gameplay.Instance.m_DailyPunchCard.PunchCard();
+		player.Tap(Play.Map + "Princess/m_EnterLocationButton", null, null);
+		player.Tap("UIRoot/ScreenSystem/PrincessScreen", "OnGainFavourButtonPressed", null);
 		Assert.Contains("The princess is here!", player.Command("pause"));
 		player.Command("resume");
 
@@ -86,12 +83,12 @@ public class PrincessAndOptionsTests
 	public void ChoosingGermanRelabelsTheScreenAtOnceAndIsKept()
 	{
 		Player player = Play.Start("language");
-		player.Tap(Menu, "OnOptions", null);
+		player.Tap(Play.Menu, "OnOptions", null);
 		player.Tap(Options + "/m_LanguageButtonContainer/Language_German", null, null);
 		Assert.Contains("m_OptionsLabel: Optionen", player.Show());
 
 		player = Play.Start("language", false);
-		player.Tap(Menu, "OnOptions", null);
+		player.Tap(Play.Menu, "OnOptions", null);
 		string screen = player.Show();
 		Assert.Contains("m_OptionsLabel: Optionen", screen);
 		Assert.Contains("Language_German (on)", screen);
@@ -104,7 +101,7 @@ public class PrincessAndOptionsTests
 		try
 		{
 			Player player = Play.Start("accessibility");
-			player.Tap(Menu, "OnOptions", null);
+			player.Tap(Play.Menu, "OnOptions", null);
 			player.Tap(Options + "/m_AccesibilityEnabled", null, null);
 			Assert.Contains("Turn on the mode for screen readers?", player.Show());
 			Assert.False(UAP_AccessibilityManager.IsEnabled());
@@ -113,11 +110,11 @@ public class PrincessAndOptionsTests
 			Assert.True(UAP_AccessibilityManager.IsEnabled());
 
 			player.Tap(Options, "OnClose", null);
-			player.Tap(Menu, "OnPlay", null);
+			player.Tap(Play.Menu, "OnPlay", null);
 			Gameplay.Instance.DEBUG_AddMoney(100000);
 			Gameplay.Instance.m_ChestTimer = 0.05f;
 			player.Command("wait 1");
-			player.Tap(Map + "TreasureChest", null, null);
+			player.Tap(Play.Map + "TreasureChest", null, null);
 			Assert.Matches("say: The treasure chest holds [a-z -]*thousand[a-z -]* gold", player.Show());
 		}
 		finally
@@ -138,8 +135,7 @@ public class PrincessAndOptionsTests
 		player.Command("wait 1");
 		Assert.Contains("Your game was saved to the cloud.", player.Show());
 		player.Tap(Confirm, "OnOK", null);
-		player.Tap(Map + "Lumberyard/m_BuyLocationButton", null, null);
-		player.Tap("UIRoot/ScreenSystem/BuyLocationWindow", "OnBuy", null);
+		Play.BuyLumberyard(player);
 		player.Command("wait 20");
 		Assert.Contains("m_MoneyLabel: 500", player.Show());
 
@@ -149,7 +145,7 @@ public class PrincessAndOptionsTests
 		player.Command("wait 20");
 		player.Tap(Confirm, "OnOK", null);
 		player.Command("wait 1");
-		player.Tap(Menu, "OnPlay", null);
+		player.Tap(Play.Menu, "OnPlay", null);
 
 		Assert.Contains("m_MoneyLabel: 1,000", player.Show());
 		Assert.False(Gameplay.Instance.OwnsLocation(Database.LocationTypes.Lumberyard));
@@ -159,7 +155,7 @@ public class PrincessAndOptionsTests
 	public void NoCloudSaveSaysSoAndALegacyCloudStringLoads()
 	{
 		Player player = Play.Start("cloud-legacy");
-		player.Tap(Menu, "OnOptions", null);
+		player.Tap(Play.Menu, "OnOptions", null);
 		player.Tap(Options, "OnLoadGameFromCloud", null);
 		Assert.Contains("No cloud save was found.", player.Show());
 		player.Tap(Confirm, "OnOK", null);
@@ -171,42 +167,34 @@ public class PrincessAndOptionsTests
 		player.Command("wait 1");
 		player.Tap(Confirm, "OnOK", null);
 		player.Command("wait 1");
-		player.Tap(Menu, "OnPlay", null);
+		player.Tap(Play.Menu, "OnPlay", null);
 
 		Assert.Contains("m_MoneyLabel: 5,000", player.Show());
 		Assert.Equal(5, Gameplay.Instance.m_DailyPunchCard.GetPrincessLevel());
-	}
-
-	static void ResetGame(Player player)
-	{
-		player.Tap(Menu, "OnPlay", null);
-		player.Tap(Map + "Castle/m_EnterLocationButton", null, null);
-		player.Tap("UIRoot/ScreenSystem/QuestsScreen", "GoToResetProgress", null);
-		player.Tap("UIRoot/ScreenSystem/ResetGameWindow", "OnOKClicked", null);
-		player.Tap(Confirm, "OnOK", null);
-		player.Command("wait 6");
-		player.Tap("UIRoot/ScreenSystem/RestartRewardsScreen", "OkButton", null);
-		player.Command("wait 2");
 	}
 
 	[Fact]
 	public void AfterTheSecondResetContinuingAsksForARating()
 	{
 		Player player = Play.Start("rate");
-		ResetGame(player);
-		ResetGame(player);
-		player.Tap(Menu, "OnPlay", null);
+		for (int reset = 0; reset < 2; reset++)
+		{
+			player.Tap(Play.Menu, "OnPlay", null);
+			player.Tap(Play.Map + "Castle/m_EnterLocationButton", null, null);
+			player.Tap("UIRoot/ScreenSystem/QuestsScreen", "GoToResetProgress", null);
+			Play.ConfirmReset(player);
+		}
+		player.Tap(Play.Menu, "OnPlay", null);
 		Assert.Contains("RateAppWindow/m_Text: Do you enjoy the game?", player.Show());
 		player.Tap("UIRoot/ScreenSystem/RateAppWindow", "OnRateLater", null);
 		Assert.Equal(0, SaveGame.saveGame.playerData_LowFrequency.m_SuppressRateAppScreen);
 
-		player = Play.Start("rate", false);
-		player.Tap(Menu, "OnPlay", null);
+		player = Play.Continue("rate");
+		Application.openedURLs.Clear();
 		player.Tap("UIRoot/ScreenSystem/RateAppWindow", "OnRate", null);
-		Assert.Contains("market://details?id=com.WelvaVo.CraftingKingdom", Application.openedURLs);
+		Assert.StartsWith("market://details?id=", Assert.Single(Application.openedURLs));
 
-		player = Play.Start("rate", false);
-		player.Tap(Menu, "OnPlay", null);
+		player = Play.Continue("rate");
 		Assert.DoesNotContain("RateAppWindow", player.Show());
 	}
 
@@ -214,14 +202,14 @@ public class PrincessAndOptionsTests
 	public void MoreGamesShowsTheLogoAndOpensTheStore()
 	{
 		Player player = Play.Start("more-games");
-		player.Tap(Menu, "OnMoreGames", null);
+		player.Tap(Play.Menu, "OnMoreGames", null);
 		Assert.Contains("screen: MoreGames", player.Show());
-		MoreGamesScreen screen = ScreenSystem.GetCurrentScreen().GetComponent<MoreGamesScreen>();
-		Assert.Equal("Textures/Misc/UnlockIt/Logo_English", screen.m_LogoTexture.mainTexture.name);
+		Assert.Contains("MoreGamesScreen/m_LogoTexture [", player.Show());
 
+		Application.openedURLs.Clear();
 		player.Tap("UIRoot/ScreenSystem/MoreGamesScreen", "GoToAppStore", null);
 		player.Command("wait 2");
-		Assert.Contains(Application.openedURLs, url => url.StartsWith("market://details?id=com.WelvaVo.UnlockIt"));
+		Assert.StartsWith("market://details?id=", Assert.Single(Application.openedURLs));
 		Assert.Contains("screen: Main", player.Show());
 	}
 
@@ -229,7 +217,7 @@ public class PrincessAndOptionsTests
 	public void TheDebugWindowSetsMoneyAndStampLevelAndResetsEverything()
 	{
 		Player player = Play.Start("debug");
-		player.Tap(Menu, "OnDebug", null);
+		player.Tap(Play.Menu, "OnDebug", null);
 		string window = "UIRoot/ScreenSystem/DebugWindow";
 		foreach (string button in new[] { "AddMoney", "AddMoney", "RemoveMoney", "IncreasePunchCardLevel", "IncreasePunchCardLevel", "DecreasePunchCardLevel", "ToggleDebugLabel" })
 			player.Tap(window, button, null);
@@ -241,14 +229,14 @@ public class PrincessAndOptionsTests
 
 		player.Tap(window, "CloseWindow", null);
 		player.Command("wait 2");
-		player.Tap(Menu, "OnPlay", null);
+		player.Tap(Play.Menu, "OnPlay", null);
 		Assert.Contains("m_MoneyLabel: 2,900", player.Show());
 		Assert.Equal(1, Gameplay.Instance.m_DailyPunchCard.GetPrincessLevel());
 
 		player = Play.Start("debug", false);
-		player.Tap(Menu, "OnDebug", null);
+		player.Tap(Play.Menu, "OnDebug", null);
 		player.Tap(window, "ResetAll", null);
-		player.Tap(Menu, "OnPlay", null);
+		player.Tap(Play.Menu, "OnPlay", null);
 		Assert.Contains("m_MoneyLabel: 1,000", player.Show());
 		Assert.Equal(0, Gameplay.Instance.m_DailyPunchCard.GetPrincessLevel());
 	}

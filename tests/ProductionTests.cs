@@ -5,7 +5,6 @@ using P = Database.Products;
 // Issue 6: production: buying locations and buildings, products, recipes, automation, storage.
 public class ProductionTests
 {
-	const string Map = "UIRoot/GameWorld/m_Container/m_MapScrollView/m_MapTexture/";
 	const string Screen = "UIRoot/ScreenSystem/LocationScreen";
 	const string Info = "UIRoot/ScreenSystem/BuildingInfoWindow";
 
@@ -13,16 +12,14 @@ public class ProductionTests
 	static Player Lumberyard(string name, int extraThousands = 0)
 	{
 		Player player = Play.Start(name);
-		player.Tap("UIRoot/ScreenSystem/MainMenu", "OnDebug", null);
+		player.Tap(Play.Menu, "OnDebug", null);
 		for (int i = 0; i < extraThousands; i++)
 			player.Tap("UIRoot/ScreenSystem/DebugWindow", "AddMoney", null);
 		player.Tap("UIRoot/ScreenSystem/DebugWindow", "CloseWindow", null);
 		player.Command("wait 1");
-		player.Tap("UIRoot/ScreenSystem/MainMenu", "OnPlay", null);
-		player.Tap(Map + "Lumberyard/m_BuyLocationButton", null, null);
-		player.Tap("UIRoot/ScreenSystem/BuyLocationWindow", "OnBuy", null);
-		player.Command("wait 2");
-		player.Tap(Map + "Lumberyard/m_EnterLocationButton", null, null);
+		player.Tap(Play.Menu, "OnPlay", null);
+		Play.BuyLumberyard(player);
+		player.Tap(Play.Map + "Lumberyard/m_EnterLocationButton", null, null);
 		player.Command("wait 1");
 		return player;
 	}
@@ -50,7 +47,7 @@ public class ProductionTests
 	public void BuyingALocationTakesItsPriceAndOwnsItWithOneBuilding()
 	{
 		Player player = Play.NewGame("buy-location");
-		player.Tap(Map + "Lumberyard/m_BuyLocationButton", null, null);
+		player.Tap(Play.Map + "Lumberyard/m_BuyLocationButton", null, null);
 		Assert.Contains("BuyLocationWindow/m_LocationCost: 500", player.Show());
 		player.Tap("UIRoot/ScreenSystem/BuyLocationWindow", "OnBuy", null);
 		player.Command("wait 2");
@@ -58,7 +55,7 @@ public class ProductionTests
 		Assert.Equal(500ul, Gameplay.Instance.GetMoney());
 		Assert.True(Gameplay.Instance.OwnsLocation(Database.LocationTypes.Lumberyard));
 		Assert.Equal(1, Gameplay.Instance.GetLocation(Database.LocationTypes.Lumberyard).GetSlotCount());
-		Assert.Contains(Map + "Lumberyard/m_LocationName: Lumberyard", player.Show());
+		Assert.Contains(Play.Map + "Lumberyard/m_LocationName: Lumberyard", player.Show());
 		Assert.DoesNotContain("BuyLocationWindow", player.Show());
 	}
 
@@ -146,7 +143,7 @@ public class ProductionTests
 	[Fact]
 	public void ProductionStopsWhenStorageIsFullAndTheCityShowsIt()
 	{
-		Player player = Lumberyard("storage", 1);
+		Player player = Lumberyard("storage", 2);
 		Choose(player, 0, 1);
 		player.Tap(Screen, "OnEnterBuilding", "0");
 		player.Tap(Info, "OnAutomationButtonPressed", null);
@@ -155,12 +152,20 @@ public class ProductionTests
 		Assert.Equal(100f, Stored(P.Logs));
 		Assert.Contains("Building_0/m_StateLabel: Storage full", player.Show());
 
+		// Full storage holds a product with ingredients too: no logs are used up
+		player.Tap(Screen, "OnEnterBuilding", "0");
+		player.Tap(Info + "/Product_2", null, null);
+		player.Tap(Info, "OnUnlockButtonPressed", null);
+		player.Tap(Info, "Close", null);
+		player.Command("wait 20");
+		Assert.Equal(100f, Stored(P.Logs));
+
 		player.Tap("UIRoot/BottomMenu", "OnBack", null);
 		player.Command("wait 2");
 		string map = player.Show();
 		Assert.Contains("UIRoot/TopMenu/m_StorageLabel: 100/100", map);
-		Assert.Contains(Map + "City/m_StatusIcon", map);
-		Assert.DoesNotContain(Map + "Lumberyard/m_StatusIcon", map);
+		Assert.Contains(Play.Map + "City/m_StatusIcon", map);
+		Assert.DoesNotContain(Play.Map + "Lumberyard/m_StatusIcon", map);
 	}
 
 	[Fact]
@@ -185,7 +190,7 @@ public class ProductionTests
 		Assert.Contains("Building_0/m_StateLabel: Missing ingredients", player.Show());
 		player.Tap("UIRoot/BottomMenu", "OnBack", null);
 		player.Command("wait 2");
-		Assert.Contains(Map + "Lumberyard/m_StatusIcon", player.Show());
+		Assert.Contains(Play.Map + "Lumberyard/m_StatusIcon", player.Show());
 	}
 
 	[Fact]
@@ -222,7 +227,7 @@ public class ProductionTests
 
 		player.Tap("UIRoot/BottomMenu", "OnBack", null);
 		player.Command("wait 2");
-		player.Tap(Map + "Farm/m_BuyLocationButton", null, null);
+		player.Tap(Play.Map + "Farm/m_BuyLocationButton", null, null);
 		player.Tap("UIRoot/ScreenSystem/BuyLocationWindow", "OnBuy", null);
 		Assert.True(GameObject.Find("UIRoot/ScreenSystem/BuyLocationWindow").GetComponent<BuyLocationWindow>().m_NotEnoughMoneyTween.enabled);
 		Assert.False(Gameplay.Instance.OwnsLocation(Database.LocationTypes.Farm));

@@ -4,20 +4,13 @@ using Xunit;
 // Issue 8: quests, quick boosts, the ad-free purchase, upgrades and the reset with rewards.
 public class QuestTests
 {
-	const string Map = "UIRoot/GameWorld/m_Container/m_MapScrollView/m_MapTexture/";
 	const string Castle = "UIRoot/ScreenSystem/QuestsScreen";
 
 	static Player InCastle(string name)
 	{
 		Player player = Play.NewGame(name);
-		player.Tap(Map + "Castle/m_EnterLocationButton", null, null);
+		player.Tap(Play.Map + "Castle/m_EnterLocationButton", null, null);
 		return player;
-	}
-
-	static void BuyLumberyard(Player player)
-	{
-		player.Tap(Map + "Lumberyard/m_BuyLocationButton", null, null);
-		player.Tap("UIRoot/ScreenSystem/BuyLocationWindow", "OnBuy", null);
 	}
 
 	static void StartBoost(Player player, string boost)
@@ -26,21 +19,6 @@ public class QuestTests
 		player.Tap("UIRoot/ScreenSystem/BoostsScreen/m_BoostGrid/" + boost, "BoostSlected", null);
 		player.Tap("UIRoot/ScreenSystem/BoostConfirmationWindow", "OnWatchVideo", null);
 		player.Command("wait 2");
-	}
-
-	// From the open reset window: confirm, watch the rewards, OK, and play again.
-	static string ConfirmReset(Player player)
-	{
-		player.Tap("UIRoot/ScreenSystem/ResetGameWindow", "OnOKClicked", null);
-		player.Tap("UIRoot/ScreenSystem/ConfirmationWindow", "OnOK", null);
-		player.Command("wait 6");
-		string rewards = player.Show();
-		player.Command("wait 3");
-		rewards += player.Show();
-		player.Tap("UIRoot/ScreenSystem/RestartRewardsScreen", "OkButton", null);
-		player.Command("wait 2");
-		player.Tap("UIRoot/ScreenSystem/MainMenu", "OnPlay", null);
-		return rewards;
 	}
 
 	static Quest.QuestState State(int quest)
@@ -60,10 +38,9 @@ public class QuestTests
 		player.Tap("UIRoot/BottomMenu", "OnBack", null);
 		player.Command("wait 2");
 
-		BuyLumberyard(player);
-		player.Command("wait 2");
+		Play.BuyLumberyard(player);
 		Assert.Equal(Quest.QuestState.Done, State(0));
-		player.Tap(Map + "Castle/m_EnterLocationButton", null, null);
+		player.Tap(Play.Map + "Castle/m_EnterLocationButton", null, null);
 		player.Command("wait 1");
 		Assert.Contains("QuestButton/m_QuestProgressTextLabel: 1/1", player.Show());
 		player.Tap(Castle + "/m_QuestGrid/QuestButton", "OnButtonClick", null);
@@ -163,9 +140,8 @@ public class QuestTests
 	public void UpgradesChangeAfterAResetThatGrandfathersARewardedQuest()
 	{
 		Player player = Play.NewGame("upgrades");
-		BuyLumberyard(player);
-		player.Command("wait 2");
-		player.Tap(Map + "Castle/m_EnterLocationButton", null, null);
+		Play.BuyLumberyard(player);
+		player.Tap(Play.Map + "Castle/m_EnterLocationButton", null, null);
 		player.Tap(Castle, "GoToViewUpgrades", null);
 		player.Command("wait 2");
 		const string Sales = "UIRoot/ScreenSystem/UpgradesScreen/m_UpgradeTable/UpgradeButton/m_Container/Entry1/Text: ";
@@ -173,8 +149,9 @@ public class QuestTests
 		Assert.Contains(Sales + "100%", player.Show());
 
 		player.Tap("UIRoot/ScreenSystem/UpgradesScreen", "ResetGameButtonClicked", null);
-		ConfirmReset(player);
-		player.Tap(Map + "Castle/m_EnterLocationButton", null, null);
+		Play.ConfirmReset(player);
+		player.Tap(Play.Menu, "OnPlay", null);
+		player.Tap(Play.Map + "Castle/m_EnterLocationButton", null, null);
 		player.Tap(Castle, "GoToViewUpgrades", null);
 		player.Command("wait 2");
 		Assert.False(Gameplay.Instance.OwnsLocation(Database.LocationTypes.Lumberyard));
@@ -185,11 +162,11 @@ public class QuestTests
 	public void ResetListsRewardsCancelKeepsAllAndConfirmStartsOverKeepingWhatLasts()
 	{
 		Player player = Play.Start("reset");
-		player.Tap("UIRoot/ScreenSystem/MainMenu", "OnOptions", null);
+		player.Tap(Play.Menu, "OnOptions", null);
 		player.Tap("UIRoot/OptionsMenu/m_MusicEnabled", null, null);
 		player.Tap("UIRoot/OptionsMenu", "OnClose", null);
-		player.Tap("UIRoot/ScreenSystem/MainMenu", "OnPlay", null);
-		BuyLumberyard(player);
+		player.Tap(Play.Menu, "OnPlay", null);
+		Play.BuyLumberyard(player);
 		for (int i = 0; i < 3; i++)
 			Gameplay.Instance.TreasureChestOpened();
 		Gameplay.Instance.AddProduct(Database.Products.Planks, 50);
@@ -197,7 +174,7 @@ public class QuestTests
 		Gameplay.Instance.ReceiveInvestment(500);
 		Gameplay.Instance.m_Homestead.UnlockNextLevel();
 		player.Command("wait 2");
-		player.Tap(Map + "Castle/m_EnterLocationButton", null, null);
+		player.Tap(Play.Map + "Castle/m_EnterLocationButton", null, null);
 
 		player.Tap(Castle, "GoToResetProgress", null);
 		Assert.Contains("ResetGameWindow/m_RewardGrid/RestartListEntry/m_RewardDescription: +10% sale prices for Lumberyard", player.Show());
@@ -211,7 +188,8 @@ public class QuestTests
 		Assert.True(Gameplay.Instance.OwnsLocation(Database.LocationTypes.Lumberyard));
 
 		player.Tap(Castle, "GoToResetProgress", null);
-		string rewards = ConfirmReset(player);
+		string rewards = Play.ConfirmReset(player);
+		player.Tap(Play.Menu, "OnPlay", null);
 		Assert.Contains("RestartRewardsScreen/RewardPopup2D/Label: +10% sale prices for Lumberyard", rewards);
 		Assert.Contains("RestartRewardsScreen/m_OKButtonContainer/m_OkButton/Label: OK", rewards);
 		string map = player.Show();

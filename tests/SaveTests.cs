@@ -6,17 +6,14 @@ using Xunit;
 // Issue 4: progress is kept: quitting, pausing and autosave, offline catch-up, old saves, export and import.
 public class SaveTests
 {
-	const string Map = "UIRoot/GameWorld/m_Container/m_MapScrollView/m_MapTexture/";
 	const string Building = "UIRoot/ScreenSystem/LocationScreen/m_BuildingGrid/Building_0/";
-	const string Menu = "UIRoot/ScreenSystem/MainMenu";
 
 	// A new game: the Lumberyard bought, its building making logs, worked by hand `logs` times.
 	static Player Lumberyard(string name, int logs)
 	{
 		Player player = Play.NewGame(name);
-		player.Tap(Map + "Lumberyard/m_BuyLocationButton", null, null);
-		player.Tap("UIRoot/ScreenSystem/BuyLocationWindow", "OnBuy", null);
-		player.Tap(Map + "Lumberyard/m_EnterLocationButton", null, null);
+		Play.BuyLumberyard(player);
+		player.Tap(Play.Map + "Lumberyard/m_EnterLocationButton", null, null);
 		player.Tap(Building + "m_ArrowTarget_EnterBuilding", null, null);
 		player.Tap("UIRoot/ScreenSystem/BuildingInfoWindow/Product_1", "ProductButtonClicked", null);
 		player.Tap("UIRoot/ScreenSystem/BuildingInfoWindow", "Close", null);
@@ -25,14 +22,6 @@ public class SaveTests
 			player.Tap(Building + "m_ArrowTarget_ManualProduction", null, null);
 			player.Command("wait 2");
 		}
-		return player;
-	}
-
-	// Starts the host again on the same save folder and continues.
-	static Player Continue(string name)
-	{
-		Player player = Play.Start(name, false);
-		player.Tap(Menu, "OnPlay", null);
 		return player;
 	}
 
@@ -48,10 +37,10 @@ public class SaveTests
 	{
 		Player player = Lumberyard("keep", 12);
 		player.Tap("UIRoot/BottomMenu", "OnBack", null);
-		player.Tap(Map + "City/m_EnterLocationButton", null, null);
+		player.Tap(Play.Map + "City/m_EnterLocationButton", null, null);
 		player.Tap("UIRoot/ScreenSystem/MarketScreen/m_ProductGrid/MarketProductButton", "OnSellTen", "10");
 		player.Tap("UIRoot/BottomMenu", "OnBack", null);
-		player.Tap(Map + "Lumberyard/m_EnterLocationButton", null, null);
+		player.Tap(Play.Map + "Lumberyard/m_EnterLocationButton", null, null);
 		player.Tap(Building + "m_ArrowTarget_EnterBuilding", null, null);
 		player.Tap("UIRoot/ScreenSystem/BuildingInfoWindow", "OnAutomationButtonPressed", null);
 		Gameplay.m_NextBoostID = "Boost_StoragePrices";
@@ -60,8 +49,8 @@ public class SaveTests
 		player.Command("quit");
 		string kept = Kept(), storage = Gameplay.Instance.GetStorageUsageString();
 
-		player = Continue("keep");
-		player.Tap(Map + "Lumberyard/m_EnterLocationButton", null, null);
+		player = Play.Continue("keep");
+		player.Tap(Play.Map + "Lumberyard/m_EnterLocationButton", null, null);
 		string screen = player.Show();
 		Assert.Contains("UIRoot/TopMenu/m_MoneyLabel: 0", screen);
 		Assert.Contains("UIRoot/TopMenu/m_StorageLabel: " + storage, screen);
@@ -82,7 +71,7 @@ public class SaveTests
 		player.Command(save);
 		Engine.Reset();
 
-		player = Continue("autosave");
+		player = Play.Continue("autosave");
 		Assert.Contains("UIRoot/TopMenu/m_StorageLabel: 3/100", player.Show());
 	}
 
@@ -98,12 +87,12 @@ public class SaveTests
 		save.playerData_LowFrequency.m_TimeOfLastSave = DateTime.Now.AddHours(-1).ToBinary().ToString();
 		save.SaveAll();
 
-		Player player = Continue("away");
+		Player player = Play.Continue("away");
 		Assert.Contains("UIRoot/ScreenSystem/m_TimeCatchupScreen: Welcome back!", player.Show());
 		player.Command("wait 2");
 		Assert.DoesNotContain("m_TimeCatchupScreen", player.Show());
 		Assert.Contains("UIRoot/TopMenu/m_StorageLabel: 100/100", player.Show());
-		player.Tap(Map + "Lumberyard/m_EnterLocationButton", null, null);
+		player.Tap(Play.Map + "Lumberyard/m_EnterLocationButton", null, null);
 		Assert.Contains("m_LocationStatsLabel: Buildings: 1, automated: 0", player.Show());
 
 		// The catch-up was saved: starting again does not credit the hour twice
@@ -123,7 +112,7 @@ public class SaveTests
 		save.playerData_LowFrequency.m_TimeOfLastSave = DateTime.Now.AddHours(-30).ToBinary().ToString();
 		save.SaveAll();
 
-		Continue("away24").Command("wait 5");
+		Play.Continue("away24").Command("wait 5");
 		Assert.Equal(76 * 3600f, SaveGame.saveGame.locationData[(int)Database.LocationTypes.Lumberyard].buildingData[0].m_MachineTimeLeft);
 	}
 
@@ -136,11 +125,11 @@ public class SaveTests
 			LoadAndSave.SaveValue(pair.Split('=')[0], pair.Split('=')[1]);
 		LoadAndSave.SaveFile();
 
-		Player player = Continue("legacy");
+		Player player = Play.Continue("legacy");
 		Assert.Contains("UIRoot/TopMenu/m_MoneyLabel: 12,345", player.Show());
 		Assert.Contains("UIRoot/TopMenu/m_StorageLabel: 20/220", player.Show());
 		Assert.True(Gameplay.Instance.HasRecipe(Database.Products.Planks));
-		player.Tap(Map + "Lumberyard/m_EnterLocationButton", null, null);
+		player.Tap(Play.Map + "Lumberyard/m_EnterLocationButton", null, null);
 		Assert.Contains("m_LocationStatsLabel: Buildings: 2, automated: 1", player.Show());
 		Assert.Contains(Building + "m_ProductLabel: Logs", player.Show());
 
@@ -167,6 +156,6 @@ public class SaveTests
 
 		Assert.True(SaveGame.saveGame.LoadFromImportString(exported));
 		Assert.Equal(exported, SaveGame.saveGame.SaveToExportString());
-		Assert.Contains("UIRoot/TopMenu/m_StorageLabel: 3/100", Continue("export").Show());
+		Assert.Contains("UIRoot/TopMenu/m_StorageLabel: 3/100", Play.Continue("export").Show());
 	}
 }

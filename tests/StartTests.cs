@@ -4,8 +4,6 @@ using Xunit;
 // Issue 3: the game starts, and the player finds their way around it.
 public class StartTests
 {
-	const string Map = "UIRoot/GameWorld/m_Container/m_MapScrollView/m_MapTexture/";
-
 	[Fact]
 	public void NewGameShowsTheMapAndQuittingComesBackToContinue()
 	{
@@ -13,7 +11,7 @@ public class StartTests
 		Assert.Contains("screen: Main", player.Show());
 		Assert.Contains("MainMenu/m_PlayLabel: New game", player.Show());
 
-		player.Tap("UIRoot/ScreenSystem/MainMenu", "OnPlay", null);
+		player.Tap(Play.Menu, "OnPlay", null);
 		string screen = player.Show();
 		Assert.Contains("screen: MapView", screen);
 		Assert.Contains("UIRoot/TopMenu/m_MoneyLabel: 1,000", screen);
@@ -25,27 +23,39 @@ public class StartTests
 		Assert.Contains("MainMenu/m_PlayLabel: Continue", player.Show());
 	}
 
-	[Theory]
-	[InlineData("City", "screen: Market")]
-	[InlineData("Castle", "screen: Quests")]
-	[InlineData("Princess", "screen: Princess")]
-	[InlineData("Homestead", "screen: Homestead")]
-	public void EnteringALocationOpensItsScreenAndBackReturnsToTheMap(string location, string expected)
+	[Fact]
+	public void EachLocationOpensItsScreenWithItsNameAndBackReturnsToTheMap()
 	{
 		Player player = Play.NewGame("move");
-		player.Tap(Map + location + "/m_EnterLocationButton", null, null);
-		Assert.Contains(expected, player.Show());
-		Assert.DoesNotContain("m_ScreenNameLabel: World map", player.Show());
+		Play.BuyLumberyard(player);
+		foreach (var (location, screen) in new[] { ("City", "Market"), ("Castle", "Quests"), ("Princess", "Princess"),
+			("Homestead", "Homestead"), ("Lumberyard", "Location") })
+		{
+			player.Tap(Play.Map + location + "/m_EnterLocationButton", null, null);
+			Assert.Contains("screen: " + screen, player.Show());
+			Assert.Contains("UIRoot/BottomMenu/m_ScreenNameLabel: " + Localization.Get(location), player.Show());
 
+			player.Tap("UIRoot/BottomMenu", "OnBack", null);
+			player.Command("wait 2");
+			Assert.Contains("screen: MapView", player.Show());
+			Assert.Contains("UIRoot/BottomMenu/m_ScreenNameLabel: World map", player.Show());
+		}
+	}
+
+	[Fact]
+	public void HelpShowsTheCurrentScreensTextAndCloses()
+	{
+		Player player = Play.NewGame("help");
 		player.Tap("UIRoot/BottomMenu", "OnHelp", null);
-		Assert.Contains("HelpWindow/m_Header: " + Localization.Get(location), player.Show());
-		if (location != "City")
-			Assert.Contains("HelpWindow/m_LocationDescription: " + Localization.Get("FlavorText_" + location), player.Show());
-
-		player.Tap("UIRoot/BottomMenu", "OnBack", null);
+		Assert.Contains("UIRoot/ScreenSystem/HelpWindow/m_Header: World map", player.Show());
+		player.Tap("UIRoot/ScreenSystem/HelpWindow", "CloseWindow", null);
 		player.Command("wait 2");
-		Assert.Contains("screen: MapView", player.Show());
-		Assert.Contains("m_ScreenNameLabel: World map", player.Show());
+		Assert.DoesNotContain("HelpWindow", player.Show());
+
+		player.Tap(Play.Map + "Castle/m_EnterLocationButton", null, null);
+		player.Tap("UIRoot/BottomMenu", "OnHelp", null);
+		Assert.Contains("HelpWindow/m_Header: Castle", player.Show());
+		Assert.Contains("HelpWindow/m_LocationDescription: " + Localization.Get("FlavorText_Castle"), player.Show());
 	}
 
 	[Fact]
@@ -60,25 +70,21 @@ public class StartTests
 		string screen = player.Show();
 		Assert.DoesNotContain("TutorialWindow", screen);
 		Assert.Contains("m_MapTexture/HelpArrow", screen);
-
-		player.Tap("UIRoot/BottomMenu", "OnHelp", null);
-		Assert.Contains("UIRoot/ScreenSystem/HelpWindow/m_Header: World map", player.Show());
-		player.Tap("UIRoot/ScreenSystem/HelpWindow", "CloseWindow", null);
-		player.Command("wait 2");
-		Assert.DoesNotContain("HelpWindow", player.Show());
+		player.Tap(Play.Map + "City/m_EnterLocationButton", null, null);
+		Assert.Contains("screen: Market", player.Show());
 	}
 
 	[Fact]
 	public void OptionsAndMoreGamesOpenFromTheMainMenuAndClose()
 	{
 		Player player = Play.Start("menu");
-		player.Tap("UIRoot/ScreenSystem/MainMenu", "OnOptions", null);
+		player.Tap(Play.Menu, "OnOptions", null);
 		Assert.Contains("UIRoot/OptionsMenu/m_MusicEnabled (on)", player.Show());
 		player.Tap("UIRoot/OptionsMenu", "OnClose", null);
 		player.Command("wait 2");
 		Assert.DoesNotContain("OptionsMenu", player.Show());
 
-		player.Tap("UIRoot/ScreenSystem/MainMenu", "OnMoreGames", null);
+		player.Tap(Play.Menu, "OnMoreGames", null);
 		Assert.Contains("screen: MoreGames", player.Show());
 		player.Tap("UIRoot/ScreenSystem/MoreGamesScreen", "OnBack", null);
 		player.Command("wait 2");

@@ -9,7 +9,6 @@ using Xunit;
 // Issue 5: the game's data and texts.
 public class TextTests
 {
-	const string Map = "UIRoot/GameWorld/m_Container/m_MapScrollView/m_MapTexture/";
 	static readonly Regex RawKey = new Regex(@": [A-Z][A-Za-z0-9]*_[A-Za-z0-9_]+$", RegexOptions.Multiline);
 
 	static IEnumerable<string> KeysTheCodeUses()
@@ -55,7 +54,7 @@ public class TextTests
 		foreach (Database.LocationTypes location in new[] { Database.LocationTypes.Lumberyard, Database.LocationTypes.Farm, Database.LocationTypes.Mine,
 			Database.LocationTypes.Quarry, Database.LocationTypes.Furnace, Database.LocationTypes.Blacksmith, Database.LocationTypes.Workshop, Database.LocationTypes.Jeweler })
 		{
-			player.Tap(Map + location + "/m_BuyLocationButton", null, null);
+			player.Tap(Play.Map + location + "/m_BuyLocationButton", null, null);
 			string screen = player.Show();
 			string window = "UIRoot/ScreenSystem/BuyLocationWindow/";
 			Assert.Contains(window + "m_LocationName: " + Database.GetLocationName(location), screen);
@@ -77,35 +76,32 @@ public class TextTests
 	[Fact]
 	public void NoScreenShowsARawKeyInEnglishOrGerman()
 	{
-		Player player = Play.Start("texts");
 		foreach (string language in new[] { "English", "German" })
 		{
-			player.Tap("UIRoot/ScreenSystem/MainMenu", "OnOptions", null);
+			Player player = Play.Start("texts");
+			player.Tap(Play.Menu, "OnOptions", null);
 			player.Tap("UIRoot/OptionsMenu/m_LanguageButtonContainer/Language_" + language, null, null);
 			Assert.DoesNotMatch(RawKey, player.Show());
 			player.Tap("UIRoot/OptionsMenu", "OnClose", null);
 			player.Command("wait 2");
 			Assert.DoesNotMatch(RawKey, player.Show());
 
-			player.Tap("UIRoot/ScreenSystem/MainMenu", "OnPlay", null);
+			player.Tap(Play.Menu, "OnPlay", null);
 			player.Command("wait 1");
 			Assert.DoesNotMatch(RawKey, player.Show());
 			foreach (string location in new[] { "City", "Castle", "Princess", "Homestead" })
 			{
-				player.Tap(Map + location + "/m_EnterLocationButton", null, null);
+				player.Tap(Play.Map + location + "/m_EnterLocationButton", null, null);
 				Assert.DoesNotMatch(RawKey, player.Show());
 				player.Tap("UIRoot/BottomMenu", "OnHelp", null);
 				Assert.DoesNotMatch(RawKey, player.Show());
 				player.Tap("UIRoot/BottomMenu", "OnBack", null);
 				player.Command("wait 2");
 			}
-			player.Tap(Map + "Lumberyard/m_BuyLocationButton", null, null);
-			player.Tap("UIRoot/ScreenSystem/BuyLocationWindow", "OnBuy", null);
-			player.Command("wait 2");
-			player.Tap(Map + "Lumberyard/m_EnterLocationButton", null, null);
+			Play.BuyLumberyard(player);
+			player.Tap(Play.Map + "Lumberyard/m_EnterLocationButton", null, null);
 			player.Tap("UIRoot/ScreenSystem/LocationScreen", "OnEnterBuilding", "0");
 			Assert.DoesNotMatch(RawKey, player.Show());
-			player = Play.Start("texts");
 		}
 	}
 }

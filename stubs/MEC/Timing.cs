@@ -11,6 +11,12 @@ namespace MEC
 
 		private static readonly List<CoroutineHandle.Routine> s_Running = new List<CoroutineHandle.Routine>();
 
+		static Timing()
+		{
+			Engine.onFrame += Update;
+			Engine.onSceneUnload += KillAll;
+		}
+
 		// Timing's clock: a yielded value is the time at which to resume.
 		private static float LocalTime { get { return Time.time; } }
 
@@ -21,12 +27,6 @@ namespace MEC
 
 		public static CoroutineHandle RunCoroutine(IEnumerator<float> coroutine)
 		{
-			// Re-subscribing each time keeps the hooks even after an engine reset dropped them.
-			Engine.onFrame -= Update;
-			Engine.onFrame += Update;
-			Engine.onSceneUnload -= KillAll;
-			Engine.onSceneUnload += KillAll;
-
 			CoroutineHandle.Routine routine = new CoroutineHandle.Routine { m_Body = coroutine };
 			// As MEC does, the body runs at once up to its first yield.
 			Step(routine);

@@ -7,11 +7,7 @@ public class BetterList<T>
 
 	public int size { get { return m_List.Count; } }
 
-	public T this[int i]
-	{
-		get { return m_List[i]; }
-		set { m_List[i] = value; }
-	}
+	public T this[int i] { get { return m_List[i]; } }
 
 	public void Add(T item) { m_List.Add(item); }
 	public void Clear() { m_List.Clear(); }

@@ -1,16 +1,8 @@
-// Stand-in for NGUI's controls (UIButton, UIToggle, UIProgressBar, UISlider, UIEventListener, UIPlaySound): state and callbacks, no input or drawing.
+// Stand-in for NGUI's controls (UIButton, UIButtonScale, UIToggle, UIProgressBar, UISlider, UIEventListener, UIPlaySound): state and callbacks, no input or drawing.
 using System.Collections.Generic;
 using UnityEngine;
 
-public class UIWidgetContainer : MonoBehaviour
-{
-}
-
-public class UIButtonColor : UIWidgetContainer
-{
-}
-
-public class UIButton : UIButtonColor
+public class UIButton : MonoBehaviour
 {
 	public List<EventDelegate> onClick = new List<EventDelegate>();
 	bool m_IsEnabled = true;
@@ -34,7 +26,7 @@ public class UIButtonScale : MonoBehaviour
 {
 }
 
-public class UIToggle : UIWidgetContainer
+public class UIToggle : MonoBehaviour
 {
 	static List<UIToggle> s_Active = new List<UIToggle>();
 
@@ -77,10 +69,8 @@ public class UIToggle : UIWidgetContainer
 	}
 }
 
-public class UIProgressBar : UIWidgetContainer
+public class UIProgressBar : MonoBehaviour
 {
-	public static UIProgressBar current;
-
 	public UIWidget foregroundWidget;
 	public List<EventDelegate> onChange = new List<EventDelegate>();
 	float m_Value = 1f;
@@ -94,10 +84,7 @@ public class UIProgressBar : UIWidgetContainer
 			if (m_Value == v)
 				return;
 			m_Value = v;
-			UIProgressBar before = current;
-			current = this;
 			EventDelegate.Execute(onChange);
-			current = before;
 		}
 	}
 
@@ -113,17 +100,9 @@ public class UISlider : UIProgressBar
 
 public class UIEventListener : MonoBehaviour
 {
-	public delegate void VoidDelegate(GameObject go);
 	public delegate void BoolDelegate(GameObject go, bool state);
 
-	public VoidDelegate onClick;
 	public BoolDelegate onPress;
-
-	void OnClick()
-	{
-		if (onClick != null)
-			onClick(gameObject);
-	}
 
 	void OnPress(bool isPressed)
 	{
@@ -145,12 +124,8 @@ public class UIPlaySound : MonoBehaviour
 	public float volume = 1f;
 	public float pitch = 1f;
 
-	// There is no audio: a sound that is heard only counts.
-	public static int playCount;
-
+	// There is no audio.
 	public void Play()
 	{
-		if (NGUITools.soundVolume > 0f)
-			playCount++;
 	}
 }

@@ -75,15 +75,4 @@ public class EventDelegate
 		}
 		return del;
 	}
-
-	public static void Set(List<EventDelegate> list, Callback callback)
-	{
-		list.Clear();
-		list.Add(new EventDelegate(callback));
-	}
-
-	public static bool Remove(List<EventDelegate> list, Callback callback)
-	{
-		return list.RemoveAll(d => d.m_Callback == callback) > 0;
-	}
 }

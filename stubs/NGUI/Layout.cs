@@ -2,7 +2,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-public class UIGrid : UIWidgetContainer
+public class UIGrid : MonoBehaviour
 {
 	public float cellHeight = 200f;
 
@@ -21,7 +21,7 @@ public class UIGrid : UIWidgetContainer
 	}
 }
 
-public class UITable : UIWidgetContainer
+public class UITable : MonoBehaviour
 {
 	public void Reposition()
 	{

@@ -13,8 +13,6 @@ public static class Localization
 	// Raised after the language changes; UILocalize labels re-read their text.
 	public static event System.Action onLocalize;
 
-	public static string[] knownLanguages { get { Load(); return s_Languages; } }
-
 	// Setting an unknown language selects the first column.
 	public static string language
 	{
@@ -48,19 +46,11 @@ public static class Localization
 		return s_Texts.ContainsKey(key);
 	}
 
-	// Forgets the loaded file, so the next call reads it again (tests).
-	public static void Reload()
-	{
-		s_Texts = null;
-	}
-
 	static void Load()
 	{
 		if (s_Texts != null)
 			return;
 		s_Texts = new Dictionary<string, string[]>();
-		s_Languages = new string[0];
-		s_Index = 0;
 		TextAsset asset = Resources.Load("Localization") as TextAsset;
 		List<List<string>> rows = asset != null ? ParseCsv(asset.text) : new List<List<string>>();
 		if (rows.Count > 0)

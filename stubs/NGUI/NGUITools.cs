@@ -3,7 +3,7 @@ using UnityEngine;
 
 public static class NGUITools
 {
-	// The volume UIPlaySound plays at; 0 silences the sound effects.
+	// The volume UIPlaySound would play at; 0 silences the sound effects.
 	public static float soundVolume = 1f;
 
 	// Instantiates the prefab (or makes an empty object) under the parent, on the parent's layer.

@@ -5,81 +5,33 @@ using UnityEngine;
 // An enabled tween plays on its own, as in NGUI; scene code sets enabled = false on tweens that wait for a trigger.
 public abstract class UITweener : MonoBehaviour
 {
-	public enum Style { Once, Loop, PingPong }
+	public enum Style { Once }
 
-	public static UITweener current;
-
-	public float duration = 1f;
-	public float delay;
 	public Style style = Style.Once;
 	public List<EventDelegate> onFinished = new List<EventDelegate>();
 
 	float m_Factor;
-	bool m_Forward = true;
-	bool m_Playing;
-	float m_DelayLeft;
 
-	public float tweenFactor
+	public void PlayForward()
 	{
-		get { return m_Factor; }
-		set { m_Factor = Mathf.Clamp01(value); OnUpdate(m_Factor); }
-	}
-
-	public void PlayForward() { Play(true); }
-	public void PlayReverse() { Play(false); }
-
-	public void Play(bool forward)
-	{
-		m_Forward = forward;
 		enabled = true;
 	}
 
 	public void ResetToBeginning()
 	{
-		m_Playing = false;
-		m_Factor = m_Forward ? 0f : 1f;
+		m_Factor = 0f;
 		OnUpdate(m_Factor);
 	}
 
-	void OnDisable()
-	{
-		m_Playing = false;
-	}
-
+	// Every tween takes one second, NGUI's default duration, then stops and calls onFinished.
 	void Update()
 	{
-		if (!m_Playing)
-		{
-			m_Playing = true;
-			m_DelayLeft = delay;
-		}
-		if (m_DelayLeft > 0f)
-		{
-			m_DelayLeft -= Time.deltaTime;
-			return;
-		}
-		float step = duration > 0f ? Time.deltaTime / duration : 1f;
-		m_Factor += m_Forward ? step : -step;
-
-		if (style == Style.Loop)
-			m_Factor -= Mathf.Floor(m_Factor);
-		else if (style == Style.PingPong && (m_Factor > 1f || m_Factor < 0f))
-		{
-			m_Factor = m_Factor > 1f ? 2f - m_Factor : -m_Factor;
-			m_Forward = !m_Forward;
-		}
-		else if (style == Style.Once && (m_Factor >= 1f || m_Factor <= 0f))
-		{
-			m_Factor = Mathf.Clamp01(m_Factor);
-			OnUpdate(m_Factor);
-			enabled = false;
-			UITweener before = current;
-			current = this;
-			EventDelegate.Execute(onFinished);
-			current = before;
-			return;
-		}
+		m_Factor = Mathf.Min(m_Factor + Time.deltaTime, 1f);
 		OnUpdate(m_Factor);
+		if (m_Factor < 1f)
+			return;
+		enabled = false;
+		EventDelegate.Execute(onFinished);
 	}
 
 	protected abstract void OnUpdate(float factor);
@@ -93,32 +45,22 @@ public class TweenPosition : UITweener
 	protected override void OnUpdate(float factor) { transform.localPosition = Vector3.Lerp(from, to, factor); }
 }
 
-// Euler angles, applied as the local rotation.
+// Euler angles from zero, applied as the rotation.
 public class TweenRotation : UITweener
 {
-	public Vector3 from;
 	public Vector3 to;
 
-	protected override void OnUpdate(float factor) { transform.localRotation = Quaternion.Euler(Vector3.Lerp(from, to, factor)); }
+	protected override void OnUpdate(float factor) { transform.rotation = new Quaternion { eulerAngles = to * factor }; }
 }
 
+// Nothing is drawn, so a fade has nothing to change.
 public class TweenAlpha : UITweener
 {
-	public float from = 1f;
-	public float to = 1f;
-
-	protected override void OnUpdate(float factor)
-	{
-		UIWidget widget = GetComponent<UIWidget>();
-		if (widget != null)
-			widget.alpha = Mathf.Lerp(from, to, factor);
-	}
+	protected override void OnUpdate(float factor) { }
 }
 
+// Nothing is drawn, so a pulse has nothing to change.
 public class TweenScale : UITweener
 {
-	public Vector3 from = Vector3.one;
-	public Vector3 to = Vector3.one;
-
-	protected override void OnUpdate(float factor) { transform.localScale = Vector3.Lerp(from, to, factor); }
+	protected override void OnUpdate(float factor) { }
 }

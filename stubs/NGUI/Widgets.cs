@@ -20,24 +20,14 @@ public class UIWidget : UIRect
 	public int width { get; set; } = 100;
 	public int height { get; set; } = 100;
 	public Color color { get; set; } = Color.white;
-
-	public float alpha
-	{
-		get { return color.a; }
-		set { Color c = color; c.a = value; color = c; }
-	}
 }
 
-public class UIBasicSprite : UIWidget
-{
-}
-
-public class UISprite : UIBasicSprite
+public class UISprite : UIWidget
 {
 	public string spriteName { get; set; }
 }
 
-public class UITexture : UIBasicSprite
+public class UITexture : UIWidget
 {
 	public Texture mainTexture { get; set; }
 }
@@ -50,13 +40,11 @@ public class UILabel : UIWidget
 public class UIPanel : UIRect
 {
 	// A plausible clip width for the scroll views' entries.
-	public float width { get; set; } = 1000f;
+	public float width { get { return 1000f; } }
 }
 
 public class UIRoot : MonoBehaviour
 {
 	// The UI is laid out for a fixed height, as with NGUI's "Constrained" scaling.
-	public int manualHeight = 1080;
-
-	public int activeHeight { get { return manualHeight; } }
+	public int activeHeight { get { return 1080; } }
 }

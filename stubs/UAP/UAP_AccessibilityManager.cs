@@ -4,7 +4,7 @@ using System.Globalization;
 
 public class UAP_AudioQueue
 {
-	public enum EInterrupt { None, Elements, All }
+	public enum EInterrupt { None, Elements }
 }
 
 public static class UAP_AccessibilityManager

@@ -20,8 +20,8 @@ namespace UnityEngine
 		private static readonly List<Coroutine> s_Coroutines = new List<Coroutine>();
 		private static readonly List<Timed> s_Destroys = new List<Timed>();
 		private static readonly Dictionary<(Type, string, int), MethodInfo> s_Methods = new Dictionary<(Type, string, int), MethodInfo>();
-		private static int s_PendingScene = -1;
-		private static bool s_InFrame;
+		// Set by SceneManager.LoadScene: the scene to build when the next frame begins.
+		internal static int s_PendingScene = -1;
 
 		private class Timed
 		{
@@ -35,17 +35,21 @@ namespace UnityEngine
 
 		public static void RegisterScene(int index, Action build) { s_Scenes[index] = build; }
 
-		// Loads a scene: at the end of the current frame when called from game code, else at once.
+		// Destroys every object and builds the scene at once, as the player does at start.
 		public static void LoadScene(int index)
 		{
-			s_PendingScene = index;
-			if (!s_InFrame)
-				LoadPendingScene();
+			Unload();
+			s_Scenes[index]();
 		}
 
 		public static void RunFrame(float deltaTime)
 		{
-			s_InFrame = true;
+			if (s_PendingScene >= 0)
+			{
+				int index = s_PendingScene;
+				s_PendingScene = -1;
+				LoadScene(index);
+			}
 			Time.Advance(deltaTime);
 			foreach (MonoBehaviour mb in s_Behaviours.ToArray())
 				if (Runs(mb) && !mb.m_Started)
@@ -70,9 +74,6 @@ namespace UnityEngine
 				if (d.time <= Time.time && s_Destroys.Remove(d))
 					DestroyNow(d.target);
 			s_Behaviours.RemoveAll(mb => mb.m_Destroyed);
-			s_InFrame = false;
-			if (s_PendingScene >= 0)
-				LoadPendingScene();
 		}
 
 		// Runs frames until that much game time has passed.
@@ -82,7 +83,7 @@ namespace UnityEngine
 				RunFrame(Math.Min(step, seconds - t));
 		}
 
-		// Destroys every object and forgets all state, as a fresh start of the player.
+		// Destroys every object and clears pending work and the clock, as a fresh start of the player.
 		public static void Reset()
 		{
 			Unload();
@@ -119,14 +120,6 @@ namespace UnityEngine
 			foreach (Transform child in go.transform.m_Children.ToArray())
 				foreach (GameObject g in Subtree(child.m_GameObject))
 					yield return g;
-		}
-
-		private static void LoadPendingScene()
-		{
-			int index = s_PendingScene;
-			s_PendingScene = -1;
-			Unload();
-			s_Scenes[index]();
 		}
 
 		private static void Unload()
@@ -169,9 +162,9 @@ namespace UnityEngine
 		{
 			for (Type t = c.GetType(); t != null && t != typeof(MonoBehaviour) && t != typeof(Component); t = t.BaseType)
 			{
-				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly))
 				{
-					if (f.IsNotSerialized || (!f.IsPublic && f.GetCustomAttribute<SerializeField>() == null) || f.GetValue(c) != null)
+					if (f.IsDefined(typeof(NonSerializedAttribute), false) || f.GetValue(c) != null)
 						continue;
 					Type ft = f.FieldType;
 					if (ft == typeof(GameObject))
@@ -238,7 +231,7 @@ namespace UnityEngine
 		internal static void Disable(MonoBehaviour mb)
 		{
 			if (!mb.m_GameObject.activeInHierarchy)
-				StopCoroutines(mb, null);
+				StopCoroutines(mb);
 			if (!mb.m_OnEnableCalled)
 				return;
 			mb.m_OnEnableCalled = false;
@@ -294,8 +287,8 @@ namespace UnityEngine
 			{
 				if (mb.m_Awoken)
 					Call(mb, "OnDestroy");
-				StopCoroutines(mb, null);
-				CancelInvokes(mb, null);
+				StopCoroutines(mb);
+				CancelInvokes(mb);
 			}
 			c.m_Destroyed = true;
 		}
@@ -305,14 +298,14 @@ namespace UnityEngine
 
 		internal static Object Instantiate(Object original, Transform parent)
 		{
-			GameObject source = original is Component comp ? comp.gameObject : (GameObject)original;
+			GameObject source = (GameObject)original;
 			GameObject copy;
 			if (source.m_PrefabBuilder != null)
 				copy = source.m_PrefabBuilder();
 			else
 			{
 				Dictionary<Object, Object> map = new Dictionary<Object, Object>();
-				copy = Clone(source, map);
+				copy = Clone(source, null, map);
 				foreach (KeyValuePair<Object, Object> pair in map)
 					if (pair.Key is Component from && !(from is Transform))
 						CopyFields(from, (Component)pair.Value, map);
@@ -320,31 +313,28 @@ namespace UnityEngine
 			if (!ReferenceEquals(parent, null))
 				copy.transform.SetParent(parent, false);
 			if (source.m_PrefabBuilder == null && source.m_ActiveSelf)
-			{
-				copy.m_ActiveSelf = false;
 				copy.SetActive(true);
-			}
-			if (original is Component oc)
-				return copy.GetComponent(oc.GetType());
 			return copy;
 		}
 
-		private static GameObject Clone(GameObject source, Dictionary<Object, Object> map)
+		// The copy is built under an inactive root, so no Awake runs before its fields are copied.
+		private static GameObject Clone(GameObject source, Transform parent, Dictionary<Object, Object> map)
 		{
-			GameObject copy = new GameObject(source.name + (map.Count == 0 ? "(Clone)" : ""));
-			copy.m_ActiveSelf = map.Count == 0 ? false : source.m_ActiveSelf;
+			bool isRoot = ReferenceEquals(parent, null);
+			GameObject copy = new GameObject(source.name + (isRoot ? "(Clone)" : ""));
+			copy.m_ActiveSelf = !isRoot && source.m_ActiveSelf;
+			if (!isRoot)
+				copy.transform.SetParent(parent, false);
 			copy.layer = source.layer;
-			copy.tag = source.tag;
 			map[source] = copy;
 			map[source.transform] = copy.transform;
 			copy.transform.localPosition = source.transform.localPosition;
-			copy.transform.localScale = source.transform.localScale;
-			copy.transform.localRotation = source.transform.localRotation;
+			copy.transform.rotation = source.transform.rotation;
 			foreach (Component c in source.m_Components)
 				if (!(c is Transform) && !c.m_Destroyed)
 					map[c] = AddComponent(copy, c.GetType(), false);
 			foreach (Transform child in source.transform.m_Children)
-				Clone(child.m_GameObject, map).transform.SetParent(copy.transform, false);
+				Clone(child.m_GameObject, copy.transform, map);
 			return copy;
 		}
 
@@ -402,14 +392,19 @@ namespace UnityEngine
 			}
 			catch (TargetInvocationException e)
 			{
-				Debug.LogError(e.InnerException);
-				if (RethrowErrors)
-					System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw();
+				Report(e.InnerException);
 			}
 		}
 
-		// When set (tests), an exception in game code stops the frame instead of being logged.
+		// When set (tests), an exception in game code is thrown on after it is logged, which stops the frame.
 		public static bool RethrowErrors;
+
+		internal static void Report(Exception e)
+		{
+			Debug.LogError(e);
+			if (RethrowErrors)
+				System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e).Throw();
+		}
 
 		//-------------------------------------------------
 		// Invoke and coroutines
@@ -419,14 +414,9 @@ namespace UnityEngine
 			s_Invokes.Add(new Timed { target = mb, method = method, time = Time.time + time });
 		}
 
-		internal static void CancelInvokes(MonoBehaviour mb, string method)
+		internal static void CancelInvokes(MonoBehaviour mb)
 		{
-			s_Invokes.RemoveAll(i => ReferenceEquals(i.target, mb) && (method == null || i.method == method));
-		}
-
-		internal static bool IsInvoking(MonoBehaviour mb, string method)
-		{
-			return s_Invokes.Exists(i => ReferenceEquals(i.target, mb) && i.method == method);
+			s_Invokes.RemoveAll(i => ReferenceEquals(i.target, mb));
 		}
 
 		internal static Coroutine StartCoroutine(MonoBehaviour mb, IEnumerator routine)
@@ -437,27 +427,25 @@ namespace UnityEngine
 			return co;
 		}
 
-		internal static void StopCoroutines(MonoBehaviour mb, Coroutine only)
+		internal static void StopCoroutines(MonoBehaviour mb)
 		{
 			foreach (Coroutine co in s_Coroutines.ToArray())
-				if (ReferenceEquals(co.m_Owner, mb) && (only == null || ReferenceEquals(co, only)))
+				if (ReferenceEquals(co.m_Owner, mb))
 					co.Finish();
 		}
 
 		internal static void CoroutineDone(Coroutine co) { s_Coroutines.Remove(co); }
 	}
 
-	public class YieldInstruction { }
-
-	public sealed class WaitForSeconds : YieldInstruction
+	public sealed class WaitForSeconds
 	{
 		internal float m_Seconds;
 		public WaitForSeconds(float seconds) { m_Seconds = seconds; }
 	}
 
-	public sealed class WaitForFixedUpdate : YieldInstruction { }
+	public sealed class WaitForFixedUpdate { }
 
-	public sealed class Coroutine : YieldInstruction
+	public sealed class Coroutine
 	{
 		internal readonly MonoBehaviour m_Owner;
 		private readonly IEnumerator m_Routine;
@@ -486,9 +474,7 @@ namespace UnityEngine
 			catch (Exception e)
 			{
 				Finish();
-				Debug.LogError(e);
-				if (Engine.RethrowErrors)
-					throw;
+				Engine.Report(e);
 				return;
 			}
 			if (!more)

@@ -14,9 +14,6 @@ namespace UnityEngine
 		private readonly Transform m_Transform;
 
 		public int layer;
-		public string tag = "Untagged";
-
-		public GameObject() : this("New Game Object") { }
 
 		public GameObject(string name) : this(name, false) { }
 
@@ -67,14 +64,6 @@ namespace UnityEngine
 			return default(T);
 		}
 
-		public Component GetComponent(Type type)
-		{
-			foreach (Component c in m_Components)
-				if (type.IsInstanceOfType(c) && !c.m_Destroyed)
-					return c;
-			return null;
-		}
-
 		public T[] GetComponents<T>()
 		{
 			List<T> list = new List<T>();
@@ -119,25 +108,21 @@ namespace UnityEngine
 			return default(T);
 		}
 
-		public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
+		public void SendMessage(string methodName, SendMessageOptions options)
 		{
-			if (!Deliver(methodName, value) && options == SendMessageOptions.RequireReceiver)
+			if (!Deliver(methodName, null) && options == SendMessageOptions.RequireReceiver)
 				Debug.LogError("SendMessage " + methodName + " has no receiver!");
 		}
 
-		public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
-
-		public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
+		public void BroadcastMessage(string methodName, SendMessageOptions options)
 		{
 			bool received = false;
 			foreach (GameObject go in Engine.Subtree(this))
 				if (go.activeInHierarchy)
-					received |= go.Deliver(methodName, parameter);
+					received |= go.Deliver(methodName, null);
 			if (!received && options == SendMessageOptions.RequireReceiver)
 				Debug.LogError("BroadcastMessage " + methodName + " has no receiver!");
 		}
-
-		public void BroadcastMessage(string methodName, SendMessageOptions options) { BroadcastMessage(methodName, null, options); }
 
 		// Calls the named method on every MonoBehaviour of this object, with the value when the method takes one.
 		internal bool Deliver(string methodName, object value)
@@ -175,8 +160,7 @@ namespace UnityEngine
 		internal readonly List<Transform> m_Children = new List<Transform>();
 
 		public Vector3 localPosition;
-		public Vector3 localScale = Vector3.one;
-		public Quaternion localRotation = Quaternion.identity;
+		public Quaternion rotation;
 
 		public Vector3 position
 		{
@@ -184,11 +168,7 @@ namespace UnityEngine
 			set { localPosition = ReferenceEquals(m_Parent, null) ? value : value - m_Parent.position; }
 		}
 
-		public Quaternion rotation { get { return localRotation; } set { localRotation = value; } }
-
 		public Transform parent { get { return m_Parent; } set { SetParent(value); } }
-
-		public Transform root { get { return ReferenceEquals(m_Parent, null) ? this : m_Parent.root; } }
 
 		public int childCount { get { return m_Children.Count; } }
 
@@ -216,14 +196,6 @@ namespace UnityEngine
 				position = world;
 			if (was != go.activeInHierarchy)
 				Engine.ActiveChanged(go, !was);
-		}
-
-		public Transform Find(string name)
-		{
-			foreach (Transform child in m_Children)
-				if (child.name == name)
-					return child;
-			return null;
 		}
 
 		public IEnumerator GetEnumerator() { return m_Children.ToArray().GetEnumerator(); }

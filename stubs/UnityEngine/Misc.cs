@@ -7,9 +7,8 @@ namespace UnityEngine
 	public class Texture2D : Texture { }
 
 	public class Camera : Behaviour { }
-	public class Collider : Component { }
 
-	public class BoxCollider : Collider
+	public class BoxCollider : Component
 	{
 		public Vector3 size = Vector3.one;
 	}
@@ -23,9 +22,8 @@ namespace UnityEngine
 
 	public class ParticleSystem : Component
 	{
-		public bool isPlaying;
 		public bool enableEmission { get; set; }
-		public void Play() { isPlaying = true; }
+		public void Play() { }
 	}
 
 	public class AudioSource : Behaviour
@@ -41,16 +39,13 @@ namespace UnityEngine
 		public HeaderAttribute(string header) { }
 	}
 
-	[AttributeUsage(AttributeTargets.Field)]
-	public class SerializeField : Attribute { }
-
 	public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
 
-	public enum RuntimePlatform { WindowsEditor, Android, IPhonePlayer, LinuxPlayer }
+	public enum RuntimePlatform { WindowsEditor, Android, IPhonePlayer }
 
 	public enum SystemLanguage
 	{
-		ChineseSimplified, English, French, German, Indonesian, Italian, Japanese, Korean, Portuguese, Russian, Spanish, Vietnamese, Unknown
+		ChineseSimplified, English, French, German, Indonesian, Italian, Japanese, Korean, Portuguese, Russian, Spanish, Vietnamese
 	}
 
 	public enum KeyCode { LeftShift, RightShift, LeftControl, RightControl }

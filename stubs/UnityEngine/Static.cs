@@ -11,7 +11,6 @@ namespace UnityEngine
 		public static float deltaTime { get; private set; }
 		public static float unscaledDeltaTime { get { return deltaTime; } }
 		public static float time { get; private set; }
-		public static float realtimeSinceStartup { get { return time; } }
 		public static int frameCount { get; private set; }
 
 		internal static void Advance(float dt)
@@ -46,7 +45,7 @@ namespace UnityEngine
 		public static bool genuine { get { return true; } }
 		public static bool genuineCheckAvailable { get { return false; } }
 		public static string installerName { get { return "host"; } }
-		// The addresses opened, newest last; the host prints each one.
+		// The addresses opened, newest last (for tests); each is also printed.
 		public static readonly List<string> openedURLs = new List<string>();
 
 		public static void OpenURL(string url)
@@ -60,7 +59,6 @@ namespace UnityEngine
 
 	public static class Screen
 	{
-		public static int width { get { return 1080; } }
 		public static int height { get { return 1920; } }
 	}
 
@@ -69,30 +67,24 @@ namespace UnityEngine
 		public static bool GetKey(KeyCode key) { return false; }
 	}
 
-	// Kept in a file in the save folder, written on every change.
+	// Kept in a file in the save folder, read on every call and written on every change.
 	public static class PlayerPrefs
 	{
-		private static Dictionary<string, string> s_Values;
-		private static string s_Path;
+		private static string FilePath { get { return Path.Combine(Application.persistentDataPath, "PlayerPrefs.txt"); } }
 
 		private static Dictionary<string, string> Values
 		{
 			get
 			{
-				string path = Path.Combine(Application.persistentDataPath, "PlayerPrefs.txt");
-				if (s_Values == null || s_Path != path)
-				{
-					s_Path = path;
-					s_Values = new Dictionary<string, string>();
-					if (File.Exists(path))
-						foreach (string line in File.ReadAllLines(path))
-						{
-							int tab = line.IndexOf('\t');
-							if (tab > 0)
-								s_Values[line.Substring(0, tab)] = line.Substring(tab + 1);
-						}
-				}
-				return s_Values;
+				Dictionary<string, string> values = new Dictionary<string, string>();
+				if (File.Exists(FilePath))
+					foreach (string line in File.ReadAllLines(FilePath))
+					{
+						int tab = line.IndexOf('\t');
+						if (tab > 0)
+							values[line.Substring(0, tab)] = line.Substring(tab + 1);
+					}
+				return values;
 			}
 		}
 
@@ -109,19 +101,20 @@ namespace UnityEngine
 		public static void SetInt(string key, int value) { Set(key, value.ToString(CultureInfo.InvariantCulture)); }
 		public static void SetString(string key, string value) { Set(key, value); }
 
+		// Every change is already written.
 		public static void Save()
 		{
-			Directory.CreateDirectory(Application.persistentDataPath);
-			List<string> lines = new List<string>();
-			foreach (KeyValuePair<string, string> pair in Values)
-				lines.Add(pair.Key + "\t" + pair.Value);
-			File.WriteAllLines(s_Path, lines);
 		}
 
 		private static void Set(string key, string value)
 		{
-			Values[key] = value;
-			Save();
+			Dictionary<string, string> values = Values;
+			values[key] = value;
+			List<string> lines = new List<string>();
+			foreach (KeyValuePair<string, string> pair in values)
+				lines.Add(pair.Key + "\t" + pair.Value);
+			Directory.CreateDirectory(Application.persistentDataPath);
+			File.WriteAllLines(FilePath, lines);
 		}
 	}
 
@@ -163,6 +156,7 @@ namespace UnityEngine.SceneManagement
 {
 	public static class SceneManager
 	{
-		public static void LoadScene(int sceneBuildIndex) { Engine.LoadScene(sceneBuildIndex); }
+		// As in Unity, the scene is rebuilt when the next frame begins, not while the caller runs.
+		public static void LoadScene(int sceneBuildIndex) { Engine.s_PendingScene = sceneBuildIndex; }
 	}
 }
