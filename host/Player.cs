@@ -60,7 +60,7 @@ public class Player
 	// A tap sends NGUI's OnClick; with a method, it calls that handler on a script of the object.
 	public string Tap(string path, string method, string argument)
 	{
-		GameObject go = GameObject.Find(path);
+		GameObject go = Find(path);
 		if (go == null)
 			return "nothing at " + path;
 		if (method == null)
@@ -69,6 +69,27 @@ public class Player
 			return "no " + method + " on " + path;
 		Engine.RunFrame(FrameTime);
 		return "";
+	}
+
+	// An object's path from its root; the second and later siblings of one name are "Name#1", "Name#2"...
+	static string PathOf(GameObject go)
+	{
+		Transform parent = go.transform.parent;
+		int index = 0;
+		for (int i = 0; parent != null && parent.GetChild(i) != go.transform; i++)
+			if (parent.GetChild(i).name == go.name)
+				index++;
+		string name = index == 0 ? go.name : go.name + "#" + index;
+		return parent == null ? name : PathOf(parent.gameObject) + "/" + name;
+	}
+
+	static GameObject Find(string path)
+	{
+		foreach (GameObject root in Engine.roots.ToArray())
+			foreach (GameObject go in Engine.Subtree(root))
+				if (go.activeInHierarchy && PathOf(go) == path)
+					return go;
+		return null;
 	}
 
 	static bool Call(GameObject go, string method, string argument)
@@ -102,7 +123,7 @@ public class Player
 			{
 				if (!go.activeInHierarchy)
 					continue;
-				string path = Engine.PathOf(go);
+				string path = PathOf(go);
 				UILabel label = go.GetComponent<UILabel>();
 				if (label != null && label.enabled && !string.IsNullOrEmpty(label.text))
 					text.AppendLine(path + ": " + label.text.Replace("\n", " / "));

@@ -141,12 +141,13 @@ public static class Scene0
 
 		Resources.Register("Windows/BuyLocationWindow", BuyLocationWindowPrefab);
 		foreach (Type window in new[] { typeof(ConfirmationWindow), typeof(ExtendStorageWindow),
-			typeof(DebugWindow), typeof(QuestInfoWindow), typeof(BoostInfoWindow),
-			typeof(TutorialWindow), typeof(HelpWindow) })
+			typeof(DebugWindow), typeof(QuestInfoWindow), typeof(BoostInfoWindow) })
 		{
 			Type type = window;
 			Resources.Register("Windows/" + type.Name, () => Wired(type.Name, null, type));
 		}
+		Resources.Register("Windows/TutorialWindow", () => Pages(typeof(TutorialWindow), "m_Tut_", "Tut_"));
+		Resources.Register("Windows/HelpWindow", () => Pages(typeof(HelpWindow), "m_Content_", "Help_"));
 		Resources.Register("Windows/BuildingInfoWindow", BuildingInfoWindowPrefab);
 		Resources.Register("Windows/RefreshAllInfoWindow", () =>
 		{
@@ -158,6 +159,20 @@ public static class Scene0
 		Resources.Register("Windows/HelpArrow", HelpArrowPrefab);
 		Resources.Register("Windows/ResetGameWindow", ResetGameWindowPrefab);
 		Resources.Register("Windows/BoostConfirmationWindow", BoostConfirmationWindowPrefab);
+	}
+
+	// Each content page holds its text and stays hidden until Init turns it on.
+	static GameObject Pages(Type type, string field, string key)
+	{
+		GameObject go = Wired(type.Name, null, type);
+		foreach (FieldInfo page in type.GetFields())
+			if (page.Name.StartsWith(field))
+			{
+				GameObject content = (GameObject)page.GetValue(go.GetComponent<MonoBehaviour>());
+				New("Text", content.transform).AddComponent<UILabel>().gameObject.AddComponent<UILocalize>().key = key + page.Name.Substring(field.Length);
+				content.SetActive(false);
+			}
+		return go;
 	}
 
 	static GameObject QuestsScreenPrefab()

@@ -45,7 +45,7 @@ public class MarketTests
 
 		string screen = player.Show();
 		Assert.Contains(Row + "/m_CurrentProductAmount: 39", screen);
-		Assert.Contains(Row + "/m_SaleSlider/RewardPopup2D/Label: 500", screen);
+		Assert.Contains(Row + "/m_SaleSlider/RewardPopup2D#2/Label: 500", screen);
 		Assert.Contains(Market + "/m_StorageUsageLabel: 39/100", screen);
 		Assert.Contains("UIRoot/TopMenu/m_MoneyLabel: 1,610", screen);
 		Assert.Contains("UIRoot/TopMenu/m_StorageLabel: 39/100", screen);
@@ -77,7 +77,7 @@ public class MarketTests
 		// A product that comes in after the drag gets its row.
 		Gameplay.Instance.AddProduct(P.Grain, 5);
 		player.Command("wait 1");
-		Assert.Contains(Row + "/m_ProductName: Grain", player.Show());
+		Assert.Contains(Row + "#1/m_ProductName: Grain", player.Show());
 	}
 
 	[Fact]

@@ -178,7 +178,7 @@ public class QuestTests
 
 		player.Tap(Castle, "GoToResetProgress", null);
 		Assert.Contains("ResetGameWindow/m_RewardGrid/RestartListEntry/m_RewardDescription: +10% sale prices for Lumberyard", player.Show());
-		Assert.Contains("ResetGameWindow/m_RewardGrid/RestartListEntry/m_RewardDescription: +25% treasure chest value", player.Show());
+		Assert.Contains("ResetGameWindow/m_RewardGrid/RestartListEntry#1/m_RewardDescription: +25% treasure chest value", player.Show());
 		player.Tap("UIRoot/ScreenSystem/ResetGameWindow", "OnOKClicked", null);
 		player.Tap("UIRoot/ScreenSystem/ConfirmationWindow", "OnCancel", null);
 		player.Command("wait 2");
