@@ -129,22 +129,22 @@ public class Database : MonoBehaviour
 		P(Products.Bricks,     LocationTypes.Quarry,      320,   200000,  7f, Products.Stone, 2, Products.Coal, 1),
 		P(Products.Marble,     LocationTypes.Quarry,      450,   400000,  9f, Products.Stone, 3, Products.Planks, 1),
 
-		P(Products.Metal,      LocationTypes.Furnace,     380,        0,  6f, Products.IronOre, 2, Products.Coal, 1),
+		P(Products.Metal,      LocationTypes.Furnace,     380,        0,  6f),
 		P(Products.Glass,      LocationTypes.Furnace,     350,   300000,  6f, Products.Stone, 2, Products.Coal, 1),
 		P(Products.SilverBar,  LocationTypes.Furnace,     500,   600000,  8f, Products.SilverOre, 2, Products.Coal, 1),
 		P(Products.GoldBar,    LocationTypes.Furnace,     700,  1200000, 10f, Products.GoldOre, 2, Products.Coal, 1),
 
-		P(Products.MetalParts, LocationTypes.Blacksmith,  500,        0,  5f, Products.Metal, 1),
+		P(Products.MetalParts, LocationTypes.Blacksmith,  500,        0,  5f),
 		P(Products.Tools,      LocationTypes.Blacksmith, 1200,  1000000,  8f, Products.MetalParts, 2, Products.Planks, 1),
 		P(Products.Sword,      LocationTypes.Blacksmith, 1000,  2000000,  8f, Products.Metal, 2, Products.Beams, 1),
 		P(Products.Armor,      LocationTypes.Blacksmith, 2400,  4000000, 12f, Products.Metal, 3, Products.MetalParts, 2),
 
-		P(Products.Fabric,     LocationTypes.Workshop,    300,        0,  5f, Products.Wool, 2),
+		P(Products.Fabric,     LocationTypes.Workshop,    300,        0,  5f),
 		P(Products.Belt,       LocationTypes.Workshop,   1000,  4000000,  6f, Products.Fabric, 1, Products.MetalParts, 1),
 		P(Products.Clothes,    LocationTypes.Workshop,   1100,  8000000,  8f, Products.Fabric, 3),
 		P(Products.Furniture,  LocationTypes.Workshop,    900, 15000000, 10f, Products.Planks, 3, Products.MetalParts, 1),
 
-		P(Products.Pot,        LocationTypes.Jeweler,     800,        0,  6f, Products.SilverBar, 1),
+		P(Products.Pot,        LocationTypes.Jeweler,     800,        0,  6f),
 		P(Products.Ring,       LocationTypes.Jeweler,    1100, 15000000,  8f, Products.GoldBar, 1),
 		P(Products.Necklace,   LocationTypes.Jeweler,    1800, 30000000, 10f, Products.SilverBar, 1, Products.GoldBar, 1),
 		P(Products.Crown,      LocationTypes.Jeweler,    5000, 60000000, 15f, Products.GoldBar, 3, Products.Necklace, 1),

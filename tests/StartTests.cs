@@ -48,6 +48,7 @@ public class StartTests
 		Player player = Play.NewGame("help");
 		player.Tap("UIRoot/BottomMenu", "OnHelp", null);
 		Assert.Contains("UIRoot/ScreenSystem/HelpWindow/m_Header: World map", player.Show());
+		Assert.Contains("HelpWindow/m_Content_WorldMap/Text: " + Localization.Get("Help_WorldMap"), player.Show());
 		player.Tap("UIRoot/ScreenSystem/HelpWindow", "CloseWindow", null);
 		player.Command("wait 2");
 		Assert.DoesNotContain("HelpWindow", player.Show());
@@ -63,7 +64,7 @@ public class StartTests
 	{
 		Player player = Play.NewGame("tutorial");
 		player.Command("wait 1");
-		Assert.Contains("UIRoot/ScreenSystem/TutorialWindow", player.Show());
+		Assert.Contains("TutorialWindow/m_Tut_01_WorldMap/Text: " + Localization.Get("Tut_01_WorldMap"), player.Show());
 
 		player.Tap("UIRoot/ScreenSystem/TutorialWindow", "Close", null);
 		player.Command("wait 2");
