@@ -122,7 +122,7 @@ public static class Scene0
 		Resources.Register("UIElements/TreasureChest", TreasureChestPrefab);
 		Resources.Register("UIElements/RewardPopup2D", () => Popup("RewardPopup2D"));
 		Resources.Register("UIElements/TreasureChestRewardPopup2D", () => Popup("TreasureChestRewardPopup2D"));
-		Resources.Register("UIElements/MarketProductButton", MarketProductButtonPrefab);
+		Resources.Register("UIElements/MarketProductButton", () => Prefab<MarketProductButton>(SetUpMarketProductButton));
 		Resources.Register("UIElements/QuestButton", () => Wired("QuestButton", null, typeof(QuestButton)));
 		Resources.Register("UIElements/UpgradeButton", () => Wired("UpgradeButton", null, typeof(UpgradeButton)));
 		Resources.Register("UIElements/RestartListEntry", () => Wired("RestartListEntry", null, typeof(RestartListEntry)));
@@ -131,15 +131,15 @@ public static class Scene0
 		Resources.Register("Screens/MapView", () => Wired("MapView", null, typeof(MapViewScreen)));
 		Resources.Register("Screens/Location", () => Wired("LocationScreen", null, typeof(LocationScreen)));
 		Resources.Register("Screens/Market", () => Wired("MarketScreen", null, typeof(MarketScreen)));
-		Resources.Register("Screens/Quests", QuestsScreenPrefab);
+		Resources.Register("Screens/Quests", () => Prefab<QuestsScreen>(SetUpQuestsScreen));
 		Resources.Register("Screens/Boosts", () => Wired("BoostsScreen", null, typeof(BoostsScreen)));
 		Resources.Register("Screens/Upgrades", () => Wired("UpgradesScreen", null, typeof(UpgradesScreen)));
 		Resources.Register("Screens/Princess", () => Wired("PrincessScreen", null, typeof(PrincessScreen)));
 		Resources.Register("Screens/Homestead", () => Wired("HomesteadScreen", null, typeof(HomesteadScreen)));
-		Resources.Register("Screens/RestartRewards", RestartRewardsScreenPrefab);
+		Resources.Register("Screens/RestartRewards", () => Prefab<RestartRewardsScreen>(SetUpRestartRewardsScreen));
 		Resources.Register("Screens/MoreGames", () => Wired("MoreGamesScreen", null, typeof(MoreGamesScreen)));
 
-		Resources.Register("Windows/BuyLocationWindow", BuyLocationWindowPrefab);
+		Resources.Register("Windows/BuyLocationWindow", () => Prefab<BuyLocationWindow>(SetUpBuyLocationWindow));
 		foreach (Type window in new[] { typeof(ConfirmationWindow), typeof(ExtendStorageWindow),
 			typeof(DebugWindow), typeof(QuestInfoWindow), typeof(BoostInfoWindow) })
 		{
@@ -148,17 +148,12 @@ public static class Scene0
 		}
 		Resources.Register("Windows/TutorialWindow", () => Pages(typeof(TutorialWindow), "m_Tut_", "Tut_"));
 		Resources.Register("Windows/HelpWindow", () => Pages(typeof(HelpWindow), "m_Content_", "Help_"));
-		Resources.Register("Windows/BuildingInfoWindow", BuildingInfoWindowPrefab);
-		Resources.Register("Windows/RefreshAllInfoWindow", () =>
-		{
-			GameObject go = Wired("RefreshAllInfoWindow", null, typeof(RefreshAllInfoWindow));
-			New("InfoLabel", go.transform).AddComponent<UILabel>().gameObject.AddComponent<UILocalize>().key = "RefreshAll_Info";
-			return go;
-		});
-		Resources.Register("Windows/RateAppWindow", RateAppWindowPrefab);
+		Resources.Register("Windows/BuildingInfoWindow", () => Prefab<BuildingInfoWindow>(SetUpBuildingInfoWindow));
+		Resources.Register("Windows/RefreshAllInfoWindow", () => Prefab<RefreshAllInfoWindow>(window => Text(window.transform, "InfoLabel", "RefreshAll_Info")));
+		Resources.Register("Windows/RateAppWindow", () => Prefab<RateAppWindow>(window => Text(window.transform, "m_Text", "RateApp_Text")));
 		Resources.Register("Windows/HelpArrow", HelpArrowPrefab);
-		Resources.Register("Windows/ResetGameWindow", ResetGameWindowPrefab);
-		Resources.Register("Windows/BoostConfirmationWindow", BoostConfirmationWindowPrefab);
+		Resources.Register("Windows/ResetGameWindow", () => Prefab<ResetGameWindow>(SetUpResetGameWindow));
+		Resources.Register("Windows/BoostConfirmationWindow", () => Prefab<BoostConfirmationWindow>(SetUpBoostConfirmationWindow));
 	}
 
 	// Each content page holds its text and stays hidden until Init turns it on.
@@ -169,16 +164,14 @@ public static class Scene0
 			if (page.Name.StartsWith(field))
 			{
 				GameObject content = (GameObject)page.GetValue(go.GetComponent<MonoBehaviour>());
-				New("Text", content.transform).AddComponent<UILabel>().gameObject.AddComponent<UILocalize>().key = key + page.Name.Substring(field.Length);
+				Text(content.transform, "Text", key + page.Name.Substring(field.Length));
 				content.SetActive(false);
 			}
 		return go;
 	}
 
-	static GameObject QuestsScreenPrefab()
+	static void SetUpQuestsScreen(QuestsScreen screen)
 	{
-		GameObject go = New("QuestsScreen", null);
-		QuestsScreen screen = go.AddComponent<QuestsScreen>();
 		screen.m_BoostButtons = Children<BoostButton>(screen, "BoostButton", 4);
 		screen.m_ArrowTarget_FirstBoostButton = screen.m_BoostButtons[0].transform;
 		// Each slot: a padlock when locked, a free sign when open, the countdown while a boost runs.
@@ -189,64 +182,33 @@ public static class Scene0
 			button.m_RemainingDurationBar.transform.SetParent(button.m_ActiveLayer.transform, false);
 			button.m_RemainingDurationLabel.transform.SetParent(button.m_ActiveLayer.transform, false);
 		}
-		Link(go);
-		go.SetActive(true);
-		return go;
 	}
 
-	static GameObject ResetGameWindowPrefab()
+	static void SetUpResetGameWindow(ResetGameWindow window)
 	{
-		GameObject go = New("ResetGameWindow", null);
-		ResetGameWindow window = go.AddComponent<ResetGameWindow>();
 		UnityEngine.Object.Destroy(window.m_RestartListEntry);
 		window.m_RestartListEntry = Resources.Load("UIElements/RestartListEntry") as GameObject;
 		window.m_NoRewardsLabel.gameObject.AddComponent<UILocalize>().key = "Restart_NoRewards";
-		Link(go);
-		go.SetActive(true);
-		return go;
 	}
 
 	// Each store's price sits on its purchase button.
-	static GameObject BoostConfirmationWindowPrefab()
+	static void SetUpBoostConfirmationWindow(BoostConfirmationWindow window)
 	{
-		GameObject go = New("BoostConfirmationWindow", null);
-		BoostConfirmationWindow window = go.AddComponent<BoostConfirmationWindow>();
 		window.m_PriceLabel_Android.transform.SetParent(window.m_Android_PurchaseButton.transform, false);
 		window.m_PriceLabel_iOS.transform.SetParent(window.m_iOS_PurchaseButton.transform, false);
-		Link(go);
-		go.SetActive(true);
-		return go;
 	}
 
 	// The OK button waits, hidden in its container, until the rewards have been shown.
-	static GameObject RestartRewardsScreenPrefab()
+	static void SetUpRestartRewardsScreen(RestartRewardsScreen screen)
 	{
-		GameObject go = New("RestartRewardsScreen", null);
-		RestartRewardsScreen screen = go.AddComponent<RestartRewardsScreen>();
 		screen.m_OkButton.transform.SetParent(screen.m_OKButtonContainer.transform, false);
-		New("Label", screen.m_OkButton.transform).AddComponent<UILabel>().gameObject.AddComponent<UILocalize>().key = "OK";
+		Text(screen.m_OkButton.transform, "Label", "OK");
 		screen.m_OKButtonContainer.SetActive(false);
-		Link(go);
-		go.SetActive(true);
-		return go;
 	}
 
-	static GameObject BuyLocationWindowPrefab()
+	static void SetUpBuyLocationWindow(BuyLocationWindow window)
 	{
-		GameObject go = New("BuyLocationWindow", null);
-		BuyLocationWindow window = go.AddComponent<BuyLocationWindow>();
 		window.m_Products = Children<UAP_BaseElement>(window, "Product_Access", 4);
-		Link(go);
-		go.SetActive(true);
-		return go;
-	}
-
-	// The window's question, a localized label
-	static GameObject RateAppWindowPrefab()
-	{
-		GameObject go = Wired("RateAppWindow", null, typeof(RateAppWindow));
-		New("m_Text", go.transform).AddComponent<UILabel>().gameObject.AddComponent<UILocalize>().key = "RateApp_Text";
-		return go;
 	}
 
 	static GameObject HelpArrowPrefab()
@@ -274,10 +236,8 @@ public static class Scene0
 		return popup;
 	}
 
-	static GameObject MarketProductButtonPrefab()
+	static void SetUpMarketProductButton(MarketProductButton button)
 	{
-		GameObject go = New("MarketProductButton", null);
-		MarketProductButton button = go.AddComponent<MarketProductButton>();
 		button.m_SliderThumb.gameObject.AddComponent<BoxCollider>();
 		button.m_SliderThumb.gameObject.AddComponent<UIWidget>();
 		button.m_SaleSlider.gameObject.AddComponent<UIWidget>();
@@ -289,15 +249,10 @@ public static class Scene0
 		OnClick(button.m_SellButtons[2].gameObject, button, "OnSellTen", 10);
 		OnClick(button.m_SellButtons[3].gameObject, button, "OnSellOne", 1);
 		EventDelegate.Add(button.m_SaleSlider.onChange, button.SliderMoved);
-		Link(go);
-		go.SetActive(true);
-		return go;
 	}
 
-	static GameObject BuildingInfoWindowPrefab()
+	static void SetUpBuildingInfoWindow(BuildingInfoWindow window)
 	{
-		GameObject go = New("BuildingInfoWindow", null);
-		BuildingInfoWindow window = go.AddComponent<BuildingInfoWindow>();
 		window.m_Product_1 = ProductButton(window, 1);
 		window.m_Product_2 = ProductButton(window, 2);
 		window.m_Product_3 = ProductButton(window, 3);
@@ -321,9 +276,6 @@ public static class Scene0
 		window.m_ProductProductionTime.transform.SetParent(window.m_ProductionTimeInlay, false);
 		window.m_UnlockPrice.transform.SetParent(window.m_UnlockInlay.transform, false);
 		window.m_AutomationPrice.transform.SetParent(window.m_AutomationButton.transform, false);
-		Link(go);
-		go.SetActive(true);
-		return go;
 	}
 
 	static BuildingProductButton ProductButton(BuildingInfoWindow window, int index)
@@ -355,6 +307,22 @@ public static class Scene0
 		else
 			go.SetActive(false);
 		return go;
+	}
+
+	// A prefab of one script, set up before it wakes.
+	static GameObject Prefab<T>(Action<T> setup) where T : MonoBehaviour
+	{
+		GameObject go = New(typeof(T).Name, null);
+		setup(go.AddComponent<T>());
+		Link(go);
+		go.SetActive(true);
+		return go;
+	}
+
+	// A label that shows the text of a localization key.
+	static void Text(Transform parent, string name, string key)
+	{
+		New(name, parent).AddComponent<UILabel>().gameObject.AddComponent<UILocalize>().key = key;
 	}
 
 	static GameObject Wired(string name, Transform parent, params Type[] components)
