@@ -33,6 +33,15 @@ public class ProductionTests
 		player.Command("wait 1");
 	}
 
+	// The first building's window: unlock the second product (Planks), which it then makes.
+	static void UnlockPlanks(Player player)
+	{
+		player.Tap(Screen, "OnEnterBuilding", "0");
+		player.Tap(Info + "/Product_2", null, null);
+		player.Tap(Info, "OnUnlockButtonPressed", null);
+		player.Tap(Info, "Close", null);
+	}
+
 	static Building Building(int index)
 	{
 		return Gameplay.Instance.GetLocation(Database.LocationTypes.Lumberyard).GetBuilding(index);
@@ -153,10 +162,7 @@ public class ProductionTests
 		Assert.Contains("Building_0/m_StateLabel: Storage full", player.Show());
 
 		// Full storage holds a product with ingredients too: no logs are used up
-		player.Tap(Screen, "OnEnterBuilding", "0");
-		player.Tap(Info + "/Product_2", null, null);
-		player.Tap(Info, "OnUnlockButtonPressed", null);
-		player.Tap(Info, "Close", null);
+		UnlockPlanks(player);
 		player.Command("wait 20");
 		Assert.Equal(100f, Stored(P.Logs));
 
@@ -178,10 +184,7 @@ public class ProductionTests
 			player.Tap(Screen, "OnWorkBuilding", "0");
 			player.Command("wait 2.5");
 		}
-		player.Tap(Screen, "OnEnterBuilding", "0");
-		player.Tap(Info + "/Product_2", null, null);
-		player.Tap(Info, "OnUnlockButtonPressed", null);
-		player.Tap(Info, "Close", null);
+		UnlockPlanks(player);
 		player.Tap(Screen, "OnWorkBuilding", "0");
 		player.Command("wait 4");
 
