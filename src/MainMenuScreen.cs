@@ -28,7 +28,9 @@ public class MainMenuScreen : GameScreen
 
 	public void OnLanguageChanged()
 	{
-		m_PlayLabel.text		= Localization.Get(Gameplay.Instance.HasActiveGame() ? "Continue" : "NewGame");
+		// An old-format save counts too: Play converts and continues it
+		bool oldSave			= !SaveGame.saveGame.HasLocalSaveGame() && LoadAndSave.HasKey("HasActiveGame");
+		m_PlayLabel.text		= Localization.Get(Gameplay.Instance.HasActiveGame() || oldSave ? "Continue" : "NewGame");
 		m_OptionsLabel.text		= Localization.Get("Options");
 		m_MoreGamesLabel.text	= Localization.Get("More_Games");
 		m_QuitLabel.text		= Localization.Get("Quit");

@@ -466,7 +466,12 @@ public class OptionsMenu : MonoBehaviour
         else
         {
             Debug.Log("[Cloud Save] Found new save format cloud save.");
-            this.OnCloudLoadSuccess_New(saveString.Substring(1, (saveString.Length - 1)));
+            if (this.OnCloudLoadSuccess_New(saveString.Substring(1, (saveString.Length - 1))) == false)
+            {
+                // A damaged save is refused and the running game goes on.
+                OnCloudError(Localization.Get("Cloud_SaveDamaged"));
+                return;
+            }
         }
 
         // The scene is reloaded only after the player dismisses this window, so the imported data
@@ -474,12 +479,15 @@ public class OptionsMenu : MonoBehaviour
         ScreenSystem.ShowConfirmationWindow(Localization.Get("Cloud_Header"), Localization.Get("Cloud_CloudLoadedConfirmation"), false, TriggerLoadFromString, null);
     }
 
-    private void OnCloudLoadSuccess_New(string saveGameString)
+    private bool OnCloudLoadSuccess_New(string saveGameString)
     {
-        // The import result is not checked; the confirmation is shown either way.
         bool couldLoad = SaveGame.saveGame.LoadFromImportString(saveGameString);
-        // Stops the autosave writing the running game over the import, as the legacy load does
-        Gameplay.Instance.SetNotActivelyPlaying();
+        if (couldLoad)
+        {
+            // Stops the autosave writing the running game over the import, as the legacy load does
+            Gameplay.Instance.SetNotActivelyPlaying();
+        }
+        return couldLoad;
     }
 
     private static void TriggerLoadFromString()

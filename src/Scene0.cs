@@ -191,9 +191,12 @@ public static class Scene0
 		window.m_NoRewardsLabel.gameObject.AddComponent<UILocalize>().key = "Restart_NoRewards";
 	}
 
-	// Each store's price sits on its purchase button.
+	// Each store's price sits on its purchase button. The offer is set as the window is made, so that
+	// the window's own "no internet" text can replace it when it starts.
 	static void SetUpBoostConfirmationWindow(BoostConfirmationWindow window)
 	{
+		window.m_TextLabelHeader1.gameObject.AddComponent<UILocalize>().key = "BoostConfirmation_Header";
+		window.m_TextLabel.text = Localization.Get("BoostConfirmation_Text");
 		window.m_PriceLabel_Android.transform.SetParent(window.m_Android_PurchaseButton.transform, false);
 		window.m_PriceLabel_iOS.transform.SetParent(window.m_iOS_PurchaseButton.transform, false);
 	}
@@ -281,7 +284,7 @@ public static class Scene0
 	static BuildingProductButton ProductButton(BuildingInfoWindow window, int index)
 	{
 		GameObject go = New("Product_" + index, window.transform);
-		go.AddComponent<UIToggle>();
+		go.AddComponent<UIToggle>().group = 2;
 		go.AddComponent<UIButton>();
 		BuildingProductButton button = go.AddComponent<BuildingProductButton>();
 		EventDelegate.Add(go.GetComponent<UIButton>().onClick, button.ProductButtonClicked);

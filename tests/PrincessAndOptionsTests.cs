@@ -123,9 +123,10 @@ public class PrincessAndOptionsTests
 		}
 	}
 
-	// Login, save, buy the Lumberyard, then load: the Lumberyard is gone and the money is back
+	// Login, save, buy the Lumberyard, then load: a damaged cloud string is refused and the game goes on;
+	// the whole one brings the money back and the Lumberyard is gone
 	[Fact]
-	public void LoadingTheCloudSaveRestoresTheGameAsSaved()
+	public void LoadingTheCloudSaveRestoresTheGameAsSavedAndRefusesADamagedOne()
 	{
 		Player player = NewGame("cloud");
 		player.Tap("Game", "ToggleOptionsMenu", null);
@@ -138,6 +139,22 @@ public class PrincessAndOptionsTests
 		Play.BuyLumberyard(player);
 		player.Command("wait 20");
 		Assert.Contains("m_MoneyLabel: 500", player.Show());
+
+		string cloud = Path.Combine(Application.persistentDataPath, "cloud.txt");
+		string saved = File.ReadAllText(cloud);
+		File.WriteAllText(cloud, saved.Substring(0, saved.Length / 2));
+		player.Tap("Game", "ToggleOptionsMenu", null);
+		player.Tap(Options, "OnLoadGameFromCloud", null);
+		player.Tap(Confirm, "OnOK", null);
+		player.Command("wait 1");
+		Assert.Contains("Cloud error / The cloud save is damaged", player.Show());
+		player.Tap(Confirm, "OnOK", null);
+		player.Command("wait 20");
+		Assert.Contains("screen: MapView", player.Show());
+		Assert.Contains("m_MoneyLabel: 500", player.Show());
+		Assert.Contains("m_StorageLabel: 0/100", player.Show());
+		Assert.True(Gameplay.Instance.OwnsLocation(Database.LocationTypes.Lumberyard));
+		File.WriteAllText(cloud, saved);
 
 		player.Tap("Game", "ToggleOptionsMenu", null);
 		player.Tap(Options, "OnLoadGameFromCloud", null);

@@ -87,8 +87,10 @@ public class ProductionTests
 	{
 		Player player = Lumberyard("choose");
 		player.Tap(Screen, "OnEnterBuilding", "0");
+		player.Tap(Info + "/Product_2", null, null);
 		player.Tap(Info + "/Product_1", null, null);
 		Assert.Contains(Info + "/m_ProductName: Logs", player.Show());
+		Assert.Contains(Info + "/Product_2 (off)", player.Show());
 		player.Tap(Info, "Close", null);
 		player.Command("wait 1");
 

@@ -106,6 +106,8 @@ public class QuestTests
 		Player player = InCastle("adfree");
 		player.Tap(Castle + "/BoostButton0", "OnBoostButtonClick", null);
 		player.Tap("UIRoot/ScreenSystem/BoostsScreen/m_BoostGrid/Boost_SalesPrice", "BoostSlected", null);
+		Assert.Contains("BoostConfirmationWindow/m_TextLabelHeader1: Quick boost", player.Show());
+		Assert.Contains("BoostConfirmationWindow/m_TextLabel: Watch a video", player.Show());
 		player.Tap("UIRoot/ScreenSystem/BoostConfirmationWindow", "OnPurchaseAdFree", null);
 		Assert.Contains("ConfirmationWindow/m_HeadingLabel: Error", player.Show());
 		Assert.False(Gameplay.GetAFB());

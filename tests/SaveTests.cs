@@ -125,7 +125,9 @@ public class SaveTests
 			LoadAndSave.SaveValue(pair.Split('=')[0], pair.Split('=')[1]);
 		LoadAndSave.SaveFile();
 
-		Player player = Play.Continue("legacy");
+		Player player = Play.Start("legacy", false);
+		Assert.Contains("MainMenu/m_PlayLabel: Continue", player.Show());
+		player.Tap(Play.Menu, "OnPlay", null);
 		Assert.Contains("UIRoot/TopMenu/m_MoneyLabel: 12,345", player.Show());
 		Assert.Contains("UIRoot/TopMenu/m_StorageLabel: 20/220", player.Show());
 		Assert.True(Gameplay.Instance.HasRecipe(Database.Products.Planks));
