@@ -93,7 +93,7 @@ public class BoostButton : MonoBehaviour
 		// Splits the remaining seconds into whole minutes and leftover seconds for the spoken
 		// label, for example 125 s gives 2 and 5.
 		int num2 = 0;
-		while (num > 60f)
+		while (num >= 60f)
 		{
 			num -= 60f;
 			num2++;

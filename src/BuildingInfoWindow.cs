@@ -98,6 +98,7 @@ public class BuildingInfoWindow : MonoBehaviour
 
     public void Init (Location location, Building building)
     {
+        m_IsInit        = false;
         m_Building      = building;
         m_Location      = location;
         // m_ChosenProduct starts as the building's current product and is written back to the
@@ -506,8 +507,8 @@ public class BuildingInfoWindow : MonoBehaviour
             Database.Products SelectedProduct = m_CurrentlySelectedProduct;
 
             Init(m_Location, m_Building);
-            // Reselects the just unlocked product; m_IsInit is true, but the product equals the
-            // current selection, so only the unlock message below is spoken.
+            // Reselects the just unlocked product; it is announced only when the building made
+            // another product, and the unlock message below follows.
             ProductSelected(SelectedProduct);
 
             m_UnlockProductSound.Play();

@@ -340,7 +340,7 @@ public class GameWorld : MonoBehaviour
 	{
 		// UAP Accessibility Fix: Remove touch dragging helper on map
 		// In order to avoid conflicts with screen reader gestures.
-		if (!UAP_AccessibilityManager.IsEnabled() && m_MapScrollView.centerOnChild != null)
+		if (UAP_AccessibilityManager.IsEnabled() && m_MapScrollView.centerOnChild != null)
 		{
 			DestroyImmediate(m_MapScrollView.centerOnChild);
 		}

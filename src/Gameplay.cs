@@ -183,9 +183,11 @@ public class Gameplay : MonoBehaviour {
 			if(DebugLabel_Full != null) {
 				DebugLabel_Full.text += Application.dataPath + "\n";
 				System.IO.DirectoryInfo di = new System.IO.DirectoryInfo(Application.dataPath);
-				System.IO.FileInfo[] files = di.GetFiles("*.mkv|*.avi|*.mp4|*.mov", System.IO.SearchOption.AllDirectories);
-				foreach(System.IO.FileInfo file in files){
-					DebugLabel_Full.text += file.FullName + "\n";
+				foreach(string pattern in "*.mkv|*.avi|*.mp4|*.mov".Split('|')) {
+					System.IO.FileInfo[] files = di.GetFiles(pattern, System.IO.SearchOption.AllDirectories);
+					foreach(System.IO.FileInfo file in files){
+						DebugLabel_Full.text += file.FullName + "\n";
+					}
 				}
 			}
 		}
@@ -1436,7 +1438,7 @@ public class Gameplay : MonoBehaviour {
 				DebugLabel.text += "Regained Focus\n";
 			}
 			
-			if(m_IsActivelyPlaying) {
+			if(m_IsActivelyPlaying && !CatchupHandle.IsRunning) {
 				ContinueGame();
 			}
 		}

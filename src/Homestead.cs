@@ -181,8 +181,8 @@ public class Homestead : MonoBehaviour
 			{
 				ps.gameObject.SetActive(true);
 				ps.Play();
-				m_BuildSFX.Play();
 			}
+			m_BuildSFX.Play();
 		}
 		else
 		{

@@ -125,6 +125,7 @@ public class OptionsMenu : MonoBehaviour
         m_MusicEnabled.value = GameAudio.m_MusicEnabled;
         m_SFXEnabled.value = GameAudio.m_SFXEnabled;
         m_NotificationsEnabled.value = Gameplay.m_NotificationsAllowed;
+        m_AccesibilityEnabled.value = UAP_AccessibilityManager.IsEnabled();
 
 
         UpdateCloudSaveInfo();
@@ -506,10 +507,9 @@ public class OptionsMenu : MonoBehaviour
         {
             if (PlayerOnlineServices.IsGameServiceLinked() == false)
             {
-                // The confirm callback is SaveCloudSave, so pressing OK tries to upload while
-                // linking is still running.
-                ScreenSystem.ShowConfirmationWindow(Localization.Get("Cloud_Header"), "Not logged in.", false, SaveCloudSave, null);
-                PlayerOnlineServices.ConnectToNewGameServiceAccount(null, OnCloudError);
+                // Once linked, this method runs again from the top, as the cloud load does.
+                ScreenSystem.ShowConfirmationWindow(Localization.Get("Cloud_Header"), "Not logged in.", false, null, null);
+                PlayerOnlineServices.ConnectToNewGameServiceAccount(OnSaveGameFromCloud, OnCloudError);
             }
             else
             {

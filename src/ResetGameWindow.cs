@@ -50,6 +50,13 @@ public class ResetGameWindow : MonoBehaviour
         // Removes any open confirmation so it does not stay over the next screen.
         ScreenSystem.HideConfirmationWindow();
 
+        // Hidden during the confirmation, the window has no tween to run and closes at once.
+        if (!gameObject.activeSelf)
+        {
+            CloseTweenDone();
+            return;
+        }
+
         m_ClosingTween.to.y = -(Screen.height * 2.0f);
         m_ClosingTween.enabled = true;
         m_ClosingTween.ResetToBeginning();

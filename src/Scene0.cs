@@ -62,6 +62,7 @@ public static class Scene0
 		GameWorld world = New("GameWorld", root.transform).AddComponent<GameWorld>();
 		world.m_MapScrollView.transform.SetParent(world.m_Container.transform, false);
 		world.m_MapTexture.transform.SetParent(world.m_MapScrollView.transform, false);
+		world.m_MapScrollView.gameObject.AddComponent<UICenterOnChild>();
 		Link(world.gameObject);
 		foreach (Database.LocationTypes location in sMapLocations)
 			AddLocationButton(world.m_MapTexture.transform, location);

@@ -114,6 +114,7 @@ public class PrincessAndOptionsTests
 			Gameplay.Instance.DEBUG_AddMoney(100000);
 			Gameplay.Instance.m_ChestTimer = 0.05f;
 			player.Command("wait 1");
+			Assert.True(GameWorld.Instance.m_MapScrollView.centerOnChild == null);
 			player.Tap(Play.Map + "TreasureChest", null, null);
 			Assert.Matches("say: The treasure chest holds [a-z -]*thousand[a-z -]* gold", player.Show());
 		}

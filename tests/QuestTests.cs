@@ -186,6 +186,7 @@ public class QuestTests
 		player.Command("wait 2");
 		Assert.Contains("screen: Quests", player.Show());
 		Assert.DoesNotContain("ResetGameWindow", player.Show());
+		Assert.Empty(ScreenSystem.Instance.GetComponentsInChildren<ResetGameWindow>(true));
 		Assert.Equal(Quest.QuestState.Done, State(2));
 		Assert.True(Gameplay.Instance.OwnsLocation(Database.LocationTypes.Lumberyard));
 

@@ -17,6 +17,8 @@ public class StartTests
 		Assert.Contains("UIRoot/TopMenu/m_MoneyLabel: 1,000", screen);
 		Assert.Contains("UIRoot/TopMenu/m_StorageLabel: 0/100", screen);
 		Assert.Equal(12, GameWorld.Instance.GetComponentsInChildren<LocationButton>().Length);
+		// The map keeps its drag helper while the screen reader is off
+		Assert.True(GameWorld.Instance.m_MapScrollView.centerOnChild != null);
 
 		player.Command("quit");
 		player = Play.Start("start", false);
