@@ -87,7 +87,7 @@ public class BoostBase
 			string value = boost.m_Value.ToString("0");
 			if(boost.m_RewardType == RewardType.InstantMoney)
 			{
-				value = Gameplay.FormatMoneyString((ulong)Gameplay.Instance.GetBagOfGoldBoostValue() * (ulong)minutes);
+				value = Gameplay.FormatMoneyString(Gameplay.Instance.GetBagOfGoldBoostValue() * (ulong)minutes);
 			}
 			return Localization.Get(boost.m_ID + "_Description").Replace("XX", value).Replace("YY", minutes.ToString("0"));
 		}

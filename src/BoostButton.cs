@@ -103,7 +103,7 @@ public class BoostButton : MonoBehaviour
 
 	private void PlayActivationFX()
 	{
-		((Component)m_ActivationEffect).gameObject.SetActive(value: true);
+		m_ActivationEffect.gameObject.SetActive(value: true);
 		m_ActivationEffect.Play();
 	}
 

@@ -60,10 +60,10 @@ public class BoostConfirmationWindow : MonoBehaviour
 		// Cloned into a separate copy for the game's own next-boost ID.
 		Gameplay.m_NextBoostID = (string)boost.GetID().Clone();
 		// For example, an active height of 1450 gives a container 1000 high.
-		m_MainContainer.height = (int)((float)ScreenSystem.GetUIRoot().activeHeight / 1.45f);
-		Vector3 position = ((Component)m_MainContainer).transform.position;
+		m_MainContainer.height = (int)(ScreenSystem.GetUIRoot().activeHeight / 1.45f);
+		Vector3 position = m_MainContainer.transform.position;
 		position.y = 0f;
-		((Component)m_MainContainer).transform.position = position;
+		m_MainContainer.transform.position = position;
 	}
 
 	private void Start()
@@ -140,10 +140,10 @@ public class BoostConfirmationWindow : MonoBehaviour
 	public void CloseWindow()
 	{
 		// Twice the screen height below the centre moves the window fully off screen.
-		m_ClosingTween.to.y = (float)(-Screen.height) * 2f;
-		((Behaviour)m_ClosingTween).enabled = true;
-		((UITweener)m_ClosingTween).ResetToBeginning();
-		((UITweener)m_ClosingTween).PlayForward();
+		m_ClosingTween.to.y = -Screen.height * 2f;
+		m_ClosingTween.enabled = true;
+		m_ClosingTween.ResetToBeginning();
+		m_ClosingTween.PlayForward();
 	}
 
 	private void OnDestroy()
@@ -159,8 +159,8 @@ public class BoostConfirmationWindow : MonoBehaviour
 	public void ShowRewardedAd()
 	{
 		m_WorkingIcon.SetActive(value: true);
-		((Component)m_TextLabel).gameObject.SetActive(value: false);
-		((Component)m_TextLabelHeader1).gameObject.SetActive(value: false);
+		m_TextLabel.gameObject.SetActive(value: false);
+		m_TextLabelHeader1.gameObject.SetActive(value: false);
 		if (IsAdAvailable())
 		{
 			m_CancelButton.SetActive(value: false);
@@ -184,7 +184,7 @@ public class BoostConfirmationWindow : MonoBehaviour
 	{
 		if (Gameplay.Instance.m_AdMobAds.IsVideoAvailable())
 		{
-			Debug.Log((object)"[Ads] Showing AdMob mediated ad");
+			Debug.Log("[Ads] Showing AdMob mediated ad");
 			m_ShowingAd = true;
 			m_IsWatchingBoost = true;
 			m_AdStarted = DateTime.Now;
@@ -193,7 +193,7 @@ public class BoostConfirmationWindow : MonoBehaviour
 		}
 		if (m_UnityAdsFallback && Advertisement.IsReady("rewardedVideo"))
 		{
-			Debug.Log((object)"[Ads] Showing UnityAds fallback ad");
+			Debug.Log("[Ads] Showing UnityAds fallback ad");
 			m_ShowingAd = true;
 			m_IsWatchingBoost = true;
 			m_AdStarted = DateTime.Now;
@@ -277,10 +277,10 @@ public class BoostConfirmationWindow : MonoBehaviour
 			m_ActivateBoostNextFrame = true;
 			return;
 		case ShowResult.Failed:
-			Debug.LogError((object)"The ad failed to be shown.");
+			Debug.LogError("The ad failed to be shown.");
 			break;
 		case ShowResult.Skipped:
-			Debug.Log((object)"The ad was skipped before reaching the end.");
+			Debug.Log("The ad was skipped before reaching the end.");
 			break;
 		}
 		Gameplay.Instance.BoostAdFailed("UnityAds " + result.ToString());
@@ -331,7 +331,7 @@ public class BoostConfirmationWindow : MonoBehaviour
 			QuickBoostSlot boostSlot = Gameplay.Instance.m_BoostsAndUpgrades.GetBoostSlot(BoostsScreen.CurrentSlotIndex);
 			if (boostSlot == null)
 			{
-				Debug.LogWarning((object)("Could not retrieve boost slot with index " + BoostsScreen.CurrentSlotIndex));
+				Debug.LogWarning("Could not retrieve boost slot with index " + BoostsScreen.CurrentSlotIndex);
 				Gameplay.Instance.BoostAdFailed("Invalid Slot " + BoostsScreen.CurrentSlotIndex.ToString("0"));
 			}
 			else

@@ -29,10 +29,10 @@ public class BoostInfoWindow : MonoBehaviour
 	{
 		// Unblurs as the close starts, not when the tween ends.
 		ScreenSystem.BlurScreen(blur: false);
-		m_ClosingTween.to.y = (float)(-Screen.height) * 2f;
-		((Behaviour)m_ClosingTween).enabled = true;
-		((UITweener)m_ClosingTween).ResetToBeginning();
-		((UITweener)m_ClosingTween).PlayForward();
+		m_ClosingTween.to.y = -Screen.height * 2f;
+		m_ClosingTween.enabled = true;
+		m_ClosingTween.ResetToBeginning();
+		m_ClosingTween.PlayForward();
 	}
 
 	/// <summary>

@@ -22,11 +22,11 @@ public class BottomMenu : MonoBehaviour
 		ScreenSystem.CloseOpenWindows();
 		if (ScreenSystem.GetCurrentScreen() == null)
 		{
-			Debug.Log((object)"ScreenSystem.GetCurrentScreen() == NULL");
+			Debug.Log("ScreenSystem.GetCurrentScreen() == NULL");
 		}
 		else if (ScreenSystem.GetCurrentScreen().GetComponent<GameScreen>() == null)
 		{
-			Debug.Log((object)("ScreenSystem.GetCurrentScreen().GetComponent<GameScreen>() == NULL for " + ((Object)ScreenSystem.GetCurrentScreen()).name));
+			Debug.Log("ScreenSystem.GetCurrentScreen().GetComponent<GameScreen>() == NULL for " + ScreenSystem.GetCurrentScreen().name);
 		}
 		else
 		{

@@ -26,7 +26,7 @@ public class ConfirmationWindow : MonoBehaviour
     public void Init(string heading, string text, bool showCancelButton, GenericCallbackFunc onOKCallback, GenericCallbackFunc onCancelCallback = null)
     {
         // Quarter of the UI root height, e.g. 1400 gives 350.
-        m_MainContainer.height = (int) (ScreenSystem.GetUIRoot().activeHeight / 4);
+        m_MainContainer.height = ScreenSystem.GetUIRoot().activeHeight / 4;
 
         m_HeadingLabel.text = heading;
         m_TextLabel.text    = text;

@@ -1064,7 +1064,7 @@ public class Gameplay : MonoBehaviour {
 		string moneyString = m_Money.ToString("0");
 		
 		if(m_Money >= 1000000) {
-			moneyString = ((float) m_Money / 1000000f).ToString("0.00");
+			moneyString = (m_Money / 1000000f).ToString("0.00");
 		}
 		
 		return moneyString;
@@ -1873,7 +1873,7 @@ public class Gameplay : MonoBehaviour {
 				rpBS = rpBS / 1000;
 				
 				if(money >= 1000000000000) {
-					formattedString = string.Format("{0:n1}", Mathf.RoundToInt((float) money / 100000000000f) / 10f);
+					formattedString = string.Format("{0:n1}", Mathf.RoundToInt(money / 100000000000f) / 10f);
 					if(IsBillionAMilliard()) {
 						formattedString += " B";
 					}
@@ -1882,7 +1882,7 @@ public class Gameplay : MonoBehaviour {
 					}
 				}
 				else if(money >= 1000000000) {
-					formattedString = string.Format("{0:n1}", Mathf.RoundToInt((float) money / 100000000f) / 10f);
+					formattedString = string.Format("{0:n1}", Mathf.RoundToInt(money / 100000000f) / 10f);
 					if(IsBillionAMilliard()) {
 						formattedString += " Mrd";
 					}
@@ -1891,11 +1891,11 @@ public class Gameplay : MonoBehaviour {
 					}
 				}
 				else if(money >= 1000000) {
-					formattedString = string.Format("{0:n1}", Mathf.RoundToInt((float) money / 100000f) / 10f);
+					formattedString = string.Format("{0:n1}", Mathf.RoundToInt(money / 100000f) / 10f);
 					formattedString += " " + Localization.Get("Million_Short");
 				}
 				else if(money >= 100000) {
-					formattedString = string.Format("{0:n1}", Mathf.RoundToInt((float) money / 100f) / 10f);
+					formattedString = string.Format("{0:n1}", Mathf.RoundToInt(money / 100f) / 10f);
 					formattedString += " " + Localization.Get("Thousand_Short");
 				}
 				else {

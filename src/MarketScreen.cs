@@ -280,7 +280,7 @@ public class MarketScreen : GameScreen
 	public void UpdateStorage()
 	{
 		// Fill ratio is usage over capacity; a capacity of zero would give infinity or NaN.
-		float amount	= Gameplay.Instance.GetStorageUsage() / (float)Gameplay.Instance.GetStorage();
+		float amount	= Gameplay.Instance.GetStorageUsage() / Gameplay.Instance.GetStorage();
 
 		m_StorageUsageLabel.text				= Gameplay.Instance.GetStorageUsageString();
 		m_StorageSize_Access.m_Text				= Localization.Get("Accessibility_StorageSize") + " " + Gameplay.FormatMoneyString((uint)Gameplay.Instance.GetStorage());

@@ -174,7 +174,7 @@ public class PrincessScreen : GameScreen
 	private void RefreshProgressBar()
 	{
 		// Bar shows level over maximum stamp level, e.g. 3 of 10 gives 0.3.
-		float ratio					= (float)Gameplay.Instance.m_DailyPunchCard.GetPrincessLevel() / (float)Gameplay.Instance.m_DailyPunchCard.GetMaxStampLevel();
+		float ratio					= (float)Gameplay.Instance.m_DailyPunchCard.GetPrincessLevel() / Gameplay.Instance.m_DailyPunchCard.GetMaxStampLevel();
 		m_ProgressSlider.value		= ratio;
 	}
 

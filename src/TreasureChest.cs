@@ -31,7 +31,7 @@ public class TreasureChest : MonoBehaviour
 	{
 		// Base value is 5% of money, limited to 250..50000, plus fixed sums for each owned Farm,
 		// Furnace and Mine; the final amount is never under 1000.
-		uint val = (uint)Mathf.Max(Mathf.Min(Mathf.CeilToInt((float)Gameplay.Instance.GetMoney() * 0.05f), 50000), 250);
+		uint val = (uint)Mathf.Max(Mathf.Min(Mathf.CeilToInt(Gameplay.Instance.GetMoney() * 0.05f), 50000), 250);
 		if (Gameplay.Instance.OwnsLocation(Database.LocationTypes.Farm))
 		{
 			val += 5000;
@@ -44,7 +44,7 @@ public class TreasureChest : MonoBehaviour
 		{
 			val += 15000;
 		}
-		this.m_GoldValue = (uint)Mathf.Max((float)val, 1000);
+		this.m_GoldValue = (uint)Mathf.Max(val, 1000);
 		// Random spread of ±15% before rounding, e.g. 1000 becomes 850..1150.
 		this.m_GoldValue = (uint)Database.RoundPrice(Mathf.CeilToInt(UnityEngine.Random.Range(0.85f, 1.15f) * this.m_GoldValue), true);
 		if (UAP_AccessibilityManager.IsEnabled() && GameAudio.m_SFXEnabled)

@@ -43,7 +43,7 @@ public class TutorialWindow : MonoBehaviour
 	{
 		this.m_ID = id;
 		// The height is about half of the UI root's active height.
-		this.m_MainContainer.height = (int)((float)ScreenSystem.GetUIRoot().activeHeight / 2.05f);
+		this.m_MainContainer.height = (int)(ScreenSystem.GetUIRoot().activeHeight / 2.05f);
 		Vector3 position = this.m_MainContainer.transform.position;
 		position.y = 0.1f;
 		this.m_MainContainer.transform.position = position;

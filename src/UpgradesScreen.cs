@@ -145,7 +145,7 @@ public class UpgradesScreen : GameScreen
 					int flatModifier = Gameplay.Instance.m_BoostsAndUpgrades.GetFlatModifier(BoostBase.RewardType.AutomationDuration, Database.Products.None);
 					if (flatModifier > 0)
 					{
-						float durationInMin = (float)Database.Instance.GetAutomationDurationInSecs() / 60f;
+						float durationInMin = Database.Instance.GetAutomationDurationInSecs() / 60f;
 						hasUpgrades = true;
 						automationUpgrade.m_Text += colorStart;
 						// The percentage takes 10 minutes as the base: 15 min gives (15/10 - 1) *
