@@ -34,7 +34,7 @@ public class BoostButton : MonoBehaviour
 		// enabled.
 		if (HasActiveBoost())
 		{
-			ScreenSystem.ShowBoostInfoWindow(show: true, m_Slot.GetQuickBoost());
+			ScreenSystem.ShowBoostInfoWindow(true, m_Slot.GetQuickBoost());
 			return;
 		}
 		if (m_ButtonEnabled)
@@ -56,7 +56,7 @@ public class BoostButton : MonoBehaviour
 		m_ButtonEnabled = bEnable;
 		m_SlotIndex = slotIndex;
 		m_Slot = Gameplay.Instance.m_BoostsAndUpgrades.GetBoostSlot(m_SlotIndex);
-		NGUITools.SetActive(m_ActiveLayer, state: false);
+		NGUITools.SetActive(m_ActiveLayer, false);
 		NGUITools.SetActive(m_EnabledLayer, bEnable);
 		NGUITools.SetActive(m_DisabledLayer, !bEnable);
 		// With an active boost on an enabled slot, only the active layer stays visible.
@@ -75,7 +75,7 @@ public class BoostButton : MonoBehaviour
 			// Restores the enabled layers once a running boost has ended.
 			if (m_ButtonEnabled && !m_EnabledLayer.activeInHierarchy)
 			{
-				EnableBoostButton(bEnable: true, m_SlotIndex);
+				EnableBoostButton(true, m_SlotIndex);
 			}
 			m_Label_Access.m_Text = (m_ButtonEnabled ? Localization.Get("Accessibility_BoostAvailable") : Localization.Get("Accessibility_LockedBoostSlot"));
 			return;
@@ -103,7 +103,7 @@ public class BoostButton : MonoBehaviour
 
 	private void PlayActivationFX()
 	{
-		m_ActivationEffect.gameObject.SetActive(value: true);
+		m_ActivationEffect.gameObject.SetActive(true);
 		m_ActivationEffect.Play();
 	}
 

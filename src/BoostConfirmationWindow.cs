@@ -78,17 +78,17 @@ public class BoostConfirmationWindow : MonoBehaviour
 			m_TextLabel.text = Localization.Get("SorryNoInternetConnection");
 			m_WatchButton.isEnabled = false;
 		}
-		m_iOS_PurchaseButton.SetActive(value: false);
-		m_iOS_RestoreButton.SetActive(value: false);
-		m_Android_PurchaseButton.SetActive(value: false);
+		m_iOS_PurchaseButton.SetActive(false);
+		m_iOS_RestoreButton.SetActive(false);
+		m_Android_PurchaseButton.SetActive(false);
 		if (Application.platform == RuntimePlatform.IPhonePlayer)
 		{
-			m_iOS_PurchaseButton.SetActive(value: true);
-			m_iOS_RestoreButton.SetActive(value: true);
+			m_iOS_PurchaseButton.SetActive(true);
+			m_iOS_RestoreButton.SetActive(true);
 		}
 		else
 		{
-			m_Android_PurchaseButton.SetActive(value: true);
+			m_Android_PurchaseButton.SetActive(true);
 		}
 		m_PriceLabel_Android.text = PaymentSystem.GetAdFreeBoostsPriceString();
 		m_PriceLabel_iOS.text = PaymentSystem.GetAdFreeBoostsPriceString();
@@ -96,7 +96,7 @@ public class BoostConfirmationWindow : MonoBehaviour
 
 	public void OnCancel()
 	{
-		ScreenSystem.BlurScreen(blur: false);
+		ScreenSystem.BlurScreen(false);
 		CloseWindow();
 	}
 
@@ -153,18 +153,18 @@ public class BoostConfirmationWindow : MonoBehaviour
 
 	public void CloseTweenDone()
 	{
-		ScreenSystem.ShowBoostConfirmationWindow(show: false);
+		ScreenSystem.ShowBoostConfirmationWindow(false);
 	}
 
 	public void ShowRewardedAd()
 	{
-		m_WorkingIcon.SetActive(value: true);
-		m_TextLabel.gameObject.SetActive(value: false);
-		m_TextLabelHeader1.gameObject.SetActive(value: false);
+		m_WorkingIcon.SetActive(true);
+		m_TextLabel.gameObject.SetActive(false);
+		m_TextLabelHeader1.gameObject.SetActive(false);
 		if (IsAdAvailable())
 		{
-			m_CancelButton.SetActive(value: false);
-			m_OKButton.SetActive(value: false);
+			m_CancelButton.SetActive(false);
+			m_OKButton.SetActive(false);
 			// Buttons stay hidden for four seconds so the ad can open without the window being
 			// closed first.
 			Invoke("EnableButtons", 4f);
@@ -174,8 +174,8 @@ public class BoostConfirmationWindow : MonoBehaviour
 		{
 			// Requests a video now and checks once more after four seconds before giving up.
 			Gameplay.Instance.m_AdMobAds.LoadVideoAd(false, true);
-			m_CancelButton.SetActive(value: false);
-			m_OKButton.SetActive(value: false);
+			m_CancelButton.SetActive(false);
+			m_OKButton.SetActive(false);
 			Invoke("RecheckAds", 4f);
 		}
 	}
@@ -227,26 +227,26 @@ public class BoostConfirmationWindow : MonoBehaviour
 	{
 		if (IsAdAvailable())
 		{
-			m_CancelButton.SetActive(value: false);
-			m_OKButton.SetActive(value: false);
+			m_CancelButton.SetActive(false);
+			m_OKButton.SetActive(false);
 			Invoke("EnableButtons", 4f);
 			TryShowAd();
 		}
 		else
 		{
-			ScreenSystem.ShowConfirmationWindow(Localization.Get("Error"), Localization.Get("BoostConfirmation_TryLater"), showTwoBtns: false, OnUserClosedInfoWindow);
+			ScreenSystem.ShowConfirmationWindow(Localization.Get("Error"), Localization.Get("BoostConfirmation_TryLater"), false, OnUserClosedInfoWindow);
 		}
 	}
 
 	private void EnableButtons()
 	{
-		m_CancelButton.SetActive(value: true);
-		m_OKButton.SetActive(value: true);
+		m_CancelButton.SetActive(true);
+		m_OKButton.SetActive(true);
 	}
 
 	public void OnUserClosedInfoWindow()
 	{
-		ScreenSystem.ShowBoostConfirmationWindow(show: false);
+		ScreenSystem.ShowBoostConfirmationWindow(false);
 		ScreenSystem.SwitchToScreen(ScreenSystem.ScreenId.Quests);
 	}
 
@@ -263,7 +263,7 @@ public class BoostConfirmationWindow : MonoBehaviour
 		}
 		// Any nonzero result counts as a failure and returns the player to the quests screen.
 		Gameplay.Instance.BoostAdFailed("AdMob " + result.ToString("0"));
-		ScreenSystem.ShowBoostConfirmationWindow(show: false);
+		ScreenSystem.ShowBoostConfirmationWindow(false);
 		ScreenSystem.SwitchToScreen(ScreenSystem.ScreenId.Quests);
 	}
 
@@ -284,7 +284,7 @@ public class BoostConfirmationWindow : MonoBehaviour
 			break;
 		}
 		Gameplay.Instance.BoostAdFailed("UnityAds " + result.ToString());
-		ScreenSystem.ShowBoostConfirmationWindow(show: false);
+		ScreenSystem.ShowBoostConfirmationWindow(false);
 		ScreenSystem.SwitchToScreen(ScreenSystem.ScreenId.Quests);
 	}
 

@@ -28,7 +28,7 @@ public class BoostInfoWindow : MonoBehaviour
 	public void CloseWindow()
 	{
 		// Unblurs as the close starts, not when the tween ends.
-		ScreenSystem.BlurScreen(blur: false);
+		ScreenSystem.BlurScreen(false);
 		m_ClosingTween.to.y = -Screen.height * 2f;
 		m_ClosingTween.enabled = true;
 		m_ClosingTween.ResetToBeginning();
@@ -40,6 +40,6 @@ public class BoostInfoWindow : MonoBehaviour
 	/// </summary>
 	public void CloseTweenDone()
 	{
-		ScreenSystem.ShowBoostInfoWindow(show: false);
+		ScreenSystem.ShowBoostInfoWindow(false);
 	}
 }

@@ -20,7 +20,7 @@ public class BoostListEntry : MonoBehaviour
 	/// </summary>
 	public void BoostSlected()
 	{
-		ScreenSystem.ShowBoostConfirmationWindow(show: true, m_Boost);
+		ScreenSystem.ShowBoostConfirmationWindow(true, m_Boost);
 	}
 
 	public void Init(QuickBoost boost)

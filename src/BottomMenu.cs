@@ -87,7 +87,7 @@ public class BottomMenu : MonoBehaviour
 	public static void SetScreenName(string sScreenName)
 	{
 		// Ignored when no bottom menu has woken yet.
-		if (!(Instance == null))
+		if (Instance != null)
 		{
 			Instance.m_ScreenNameLabel.text = sScreenName;
 		}

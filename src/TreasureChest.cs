@@ -31,20 +31,20 @@ public class TreasureChest : MonoBehaviour
 	{
 		// Base value is 5% of money, limited to 250..50000, plus fixed sums for each owned Farm,
 		// Furnace and Mine; the final amount is never under 1000.
-		uint val = (uint)Mathf.Max(Mathf.Min(Mathf.CeilToInt(Gameplay.Instance.GetMoney() * 0.05f), 50000), 250);
+		uint baseValue = (uint)Mathf.Max(Mathf.Min(Mathf.CeilToInt(Gameplay.Instance.GetMoney() * 0.05f), 50000), 250);
 		if (Gameplay.Instance.OwnsLocation(Database.LocationTypes.Farm))
 		{
-			val += 5000;
+			baseValue += 5000;
 		}
 		if (Gameplay.Instance.OwnsLocation(Database.LocationTypes.Furnace))
 		{
-			val += 10000;
+			baseValue += 10000;
 		}
 		if (Gameplay.Instance.OwnsLocation(Database.LocationTypes.Mine))
 		{
-			val += 15000;
+			baseValue += 15000;
 		}
-		this.m_GoldValue = (uint)Mathf.Max(val, 1000);
+		this.m_GoldValue = (uint)Mathf.Max(baseValue, 1000);
 		// Random spread of ±15% before rounding, e.g. 1000 becomes 850..1150.
 		this.m_GoldValue = (uint)Database.RoundPrice(Mathf.CeilToInt(UnityEngine.Random.Range(0.85f, 1.15f) * this.m_GoldValue), true);
 		if (UAP_AccessibilityManager.IsEnabled() && GameAudio.m_SFXEnabled)
@@ -70,11 +70,10 @@ public class TreasureChest : MonoBehaviour
 		}
 		this.m_WasOpened = true;
 		// Moved to the overlay camera and layer 9 so the opened chest renders above the world.
-		base.gameObject.transform.SetParent(ScreenSystem.Instance.m_OverlayCamera.transform);
-		Transform[] componentsInChildren = base.gameObject.GetComponentsInChildren<Transform>(true);
-		foreach (Transform transform in componentsInChildren)
+		this.gameObject.transform.SetParent(ScreenSystem.Instance.m_OverlayCamera.transform);
+		foreach (Transform child in this.gameObject.GetComponentsInChildren<Transform>(true))
 		{
-			transform.gameObject.layer = 9;
+			child.gameObject.layer = 9;
 		}
 		this.m_FadeOutTween.ResetToBeginning();
 		// Stops any fade-out started by RemoveTreasureChest once the chest has been opened.
@@ -93,14 +92,14 @@ public class TreasureChest : MonoBehaviour
 		Gameplay.Instance.TreasureChestOpened();
 		Gameplay.Instance.ReceiveInvestment(this.m_GoldValue);
 		// Particles come at 1.5 s and the popup at 2 s, following the opening animation.
-		base.Invoke("MoneyPopUp", 2f);
-		base.Invoke("MoneyParticles", 1.5f);
+		this.Invoke("MoneyPopUp", 2f);
+		this.Invoke("MoneyParticles", 1.5f);
 		this.m_CoinsSFX.Play();
 	}
 
 	public void OpenTweensFinished()
 	{
-		UnityEngine.Object.Destroy(base.gameObject, 4f);
+		UnityEngine.Object.Destroy(this.gameObject, 4f);
 	}
 
 	public void RemoveTreasureChest()
@@ -112,7 +111,7 @@ public class TreasureChest : MonoBehaviour
 
 	public void FadeOutDone()
 	{
-		NGUITools.DestroyImmediate(base.gameObject);
+		NGUITools.DestroyImmediate(this.gameObject);
 	}
 
 	public void OnDisable()
@@ -120,17 +119,17 @@ public class TreasureChest : MonoBehaviour
 		// If disabled mid fade-out, FadeOutDone may never fire, so the object is destroyed here.
 		if (this.m_FadeOutTween.enabled)
 		{
-			UnityEngine.Object.Destroy(base.gameObject, 0.1f);
+			UnityEngine.Object.Destroy(this.gameObject, 0.1f);
 		}
 	}
 
 	public void MoneyPopUp()
 	{
 		this.m_ClickedSFX.Play();
-		GameObject gameObject = NGUITools.AddChild(base.gameObject, Resources.Load("UIElements/TreasureChestRewardPopup2D") as GameObject);
-		UILabel component = gameObject.transform.GetChild(0).GetComponent<UILabel>();
-		component.text = Gameplay.FormatMoneyString(this.m_GoldValue, true);
-		UnityEngine.Object.Destroy(component.transform.parent.gameObject, 7f);
+		GameObject popup = NGUITools.AddChild(this.gameObject, Resources.Load("UIElements/TreasureChestRewardPopup2D") as GameObject);
+		UILabel label = popup.transform.GetChild(0).GetComponent<UILabel>();
+		label.text = Gameplay.FormatMoneyString(this.m_GoldValue, true);
+		UnityEngine.Object.Destroy(label.transform.parent.gameObject, 7f);
 	}
 
 	public void MoneyParticles()

@@ -443,7 +443,7 @@ public class UpgradesScreen : GameScreen
 		}
 		Debug.Log("Added " + this.m_AllUpgrades.size.ToString("0") + " upgrades");
 		this.m_UpgradeTable.Reposition();
-		base.StartCoroutine(this.ResetScrollView());
+		this.StartCoroutine(this.ResetScrollView());
 	}
 
 	/// <summary>
