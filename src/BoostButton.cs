@@ -87,18 +87,18 @@ public class BoostButton : MonoBehaviour
 			PlayActivationFX();
 			BoostsScreen.CurrentSlotIndex = -1;
 		}
-		float num = m_Slot.GetRemainingDurationInSeconds();
-		m_RemainingDurationBar.value = num / m_Slot.GetBoostDurationInSeconds();
-		m_RemainingDurationLabel.text = Gameplay.FormatTimeString(num, false);
+		float remainingSeconds = m_Slot.GetRemainingDurationInSeconds();
+		m_RemainingDurationBar.value = remainingSeconds / m_Slot.GetBoostDurationInSeconds();
+		m_RemainingDurationLabel.text = Gameplay.FormatTimeString(remainingSeconds, false);
 		// Splits the remaining seconds into whole minutes and leftover seconds for the spoken
 		// label, for example 125 s gives 2 and 5.
-		int num2 = 0;
-		while (num >= 60f)
+		int minutes = 0;
+		while (remainingSeconds >= 60f)
 		{
-			num -= 60f;
-			num2++;
+			remainingSeconds -= 60f;
+			minutes++;
 		}
-		m_Label_Access.m_Text = Localization.Get("Accessibility_BoostDuration_XX_YY").Replace("XX", num2.ToString("0")).Replace("YY", Mathf.RoundToInt(num).ToString("0")) + ", " + Localization.Get(m_Slot.GetQuickBoost().m_ID);
+		m_Label_Access.m_Text = Localization.Get("Accessibility_BoostDuration_XX_YY").Replace("XX", minutes.ToString("0")).Replace("YY", Mathf.RoundToInt(remainingSeconds).ToString("0")) + ", " + Localization.Get(m_Slot.GetQuickBoost().m_ID);
 	}
 
 	private void PlayActivationFX()

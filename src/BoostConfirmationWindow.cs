@@ -107,16 +107,16 @@ public class BoostConfirmationWindow : MonoBehaviour
 
 	public void OnWatchVideo()
 	{
-		bool flag = AdMobAds.AreWeInChina();
+		bool inChina = AdMobAds.AreWeInChina();
 		// A second press after the ad has finished only closes the window.
 		if (!m_AdShownFinished)
 		{
-			if (flag)
+			if (inChina)
 			{
 				UniversalAnalytics.gua.beginHit(GoogleUniversalAnalytics.HitType.Event);
 				UniversalAnalytics.gua.addScreenName("Boosts");
 				UniversalAnalytics.gua.addEventCategory("TryWatchVideo");
-				UniversalAnalytics.gua.addEventAction(flag ? "TryWatchVideoChina" : "TryWatchVideo");
+				UniversalAnalytics.gua.addEventAction(inChina ? "TryWatchVideoChina" : "TryWatchVideo");
 				UniversalAnalytics.gua.sendHit();
 				ScreenSystem.ShowConfirmationWindow(Localization.Get("Error"), Localization.Get("Ads_NoVideoAvailable"));
 			}
@@ -197,9 +197,9 @@ public class BoostConfirmationWindow : MonoBehaviour
 			m_ShowingAd = true;
 			m_IsWatchingBoost = true;
 			m_AdStarted = DateTime.Now;
-			ShowOptions val = new ShowOptions();
-			val.resultCallback = HandleShowResultUnityAds;
-			Advertisement.Show("rewardedVideo", val);
+			ShowOptions options = new ShowOptions();
+			options.resultCallback = HandleShowResultUnityAds;
+			Advertisement.Show("rewardedVideo", options);
 			return true;
 		}
 		return false;

@@ -36,7 +36,7 @@ public class BottomMenu : MonoBehaviour
 
 	public void OnHelp()
 	{
-		HelpWindow.HelpTopic helpWindow = HelpWindow.HelpTopic.NONE;
+		HelpWindow.HelpTopic helpTopic = HelpWindow.HelpTopic.NONE;
 		ScreenSystem.ScreenId currentScreenID = ScreenSystem.GetCurrentScreenID();
 		// Later checks overwrite earlier ones; with no match the topic stays NONE.
 		if (currentScreenID == ScreenSystem.ScreenId.MapView)
@@ -44,25 +44,25 @@ public class BottomMenu : MonoBehaviour
 			// When the buy-location window is open over the map, its own help topic is shown.
 			if (ScreenSystem.Instance.m_BuyLocationWindow != null)
 			{
-				helpWindow = HelpWindow.HelpTopic.BUYLOCATION;
+				helpTopic = HelpWindow.HelpTopic.BUYLOCATION;
 			}
 			else
 			{
-				helpWindow = HelpWindow.HelpTopic.WORLDMAP;
+				helpTopic = HelpWindow.HelpTopic.WORLDMAP;
 			}
 		}
 		if (currentScreenID == ScreenSystem.ScreenId.Market)
 		{
-			helpWindow = HelpWindow.HelpTopic.CITY;
+			helpTopic = HelpWindow.HelpTopic.CITY;
 		}
 		if (currentScreenID == ScreenSystem.ScreenId.Homestead)
 		{
-			helpWindow = HelpWindow.HelpTopic.HOMESTEAD;
+			helpTopic = HelpWindow.HelpTopic.HOMESTEAD;
 		}
 		Database.LocationTypes locationType = Database.LocationTypes.None;
 		if (currentScreenID == ScreenSystem.ScreenId.Location)
 		{
-			helpWindow = HelpWindow.HelpTopic.LOCATION;
+			helpTopic = HelpWindow.HelpTopic.LOCATION;
 			if (ScreenSystem.GetCurrentScreen() == null)
 			{
 				// Without a current screen, no help is shown at all.
@@ -73,15 +73,15 @@ public class BottomMenu : MonoBehaviour
 		}
 		if (currentScreenID == ScreenSystem.ScreenId.Princess)
 		{
-			helpWindow = HelpWindow.HelpTopic.PRINCESS;
+			helpTopic = HelpWindow.HelpTopic.PRINCESS;
 			locationType = Database.LocationTypes.Princess;
 		}
 		if (currentScreenID == ScreenSystem.ScreenId.Quests || currentScreenID == ScreenSystem.ScreenId.Boosts || currentScreenID == ScreenSystem.ScreenId.Upgrades)
 		{
-			helpWindow = HelpWindow.HelpTopic.CASTLE;
+			helpTopic = HelpWindow.HelpTopic.CASTLE;
 			locationType = Database.LocationTypes.Castle;
 		}
-		ScreenSystem.ShowHelpWindow(helpWindow, locationType);
+		ScreenSystem.ShowHelpWindow(helpTopic, locationType);
 	}
 
 	public static void SetScreenName(string sScreenName)

@@ -121,7 +121,7 @@ public class Gameplay : MonoBehaviour {
 	static List<string> numbersAsString = new List<string>();
 	
 	private float m_QuestUpdateTimer = -1f;
-	private float m_RefreshMoneyAndStorage = 0.2f;
+	private float m_RefreshMoneyAndStorageTimer = 0.2f;
 
 	//-------------------------------------------------
 
@@ -261,9 +261,9 @@ public class Gameplay : MonoBehaviour {
 
 		UpdateProduction(Time.deltaTime);
 
-		if(m_RefreshMoneyAndStorage > 0f) {
-			m_RefreshMoneyAndStorage -= Time.deltaTime;
-			if(m_RefreshMoneyAndStorage <= 0f) {
+		if(m_RefreshMoneyAndStorageTimer > 0f) {
+			m_RefreshMoneyAndStorageTimer -= Time.deltaTime;
+			if(m_RefreshMoneyAndStorageTimer <= 0f) {
 				RefreshMoneyAndStorage_Internal();
 			}
 		}
@@ -825,9 +825,9 @@ public class Gameplay : MonoBehaviour {
 						continue;
 					}
 
-					bool omacheck = OwnsLocation(locationType);
-					save.playerData_LowFrequency.m_LocationOwned[i] = omacheck;
-					if(omacheck) {
+					bool owned = OwnsLocation(locationType);
+					save.playerData_LowFrequency.m_LocationOwned[i] = owned;
+					if(owned) {
 						GetLocation(locationType).Save(save.locationData[i]);
 					}
 				}
@@ -1529,8 +1529,8 @@ public class Gameplay : MonoBehaviour {
 	}
 	
 	private void RefreshMoneyAndStorage() {
-		if(m_RefreshMoneyAndStorage <= 0f) {
-			m_RefreshMoneyAndStorage = 0.5f;
+		if(m_RefreshMoneyAndStorageTimer <= 0f) {
+			m_RefreshMoneyAndStorageTimer = 0.5f;
 		}
 	}
 	
@@ -1538,7 +1538,7 @@ public class Gameplay : MonoBehaviour {
 		if(!m_NoScreenUpdate) {
 		}
 
-		m_RefreshMoneyAndStorage = -1f;
+		m_RefreshMoneyAndStorageTimer = -1f;
 	}
 	
 	private void UpdateLocationStats() {
@@ -1621,9 +1621,9 @@ public class Gameplay : MonoBehaviour {
 			SaveGame.saveGame.playerData_HighFrequency.m_Money += (uint) iMoney;
 		}
 		else {	
-			uint c = (uint) Mathf.Abs(iMoney);
-			if(c <= SaveGame.saveGame.playerData_HighFrequency.m_Money) {
-				SaveGame.saveGame.playerData_HighFrequency.m_Money -= c;
+			uint amount = (uint) Mathf.Abs(iMoney);
+			if(amount <= SaveGame.saveGame.playerData_HighFrequency.m_Money) {
+				SaveGame.saveGame.playerData_HighFrequency.m_Money -= amount;
 			}
 			else {
 				SaveGame.saveGame.playerData_HighFrequency.m_Money = 0;

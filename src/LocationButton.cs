@@ -18,7 +18,7 @@ public class LocationButton : MonoBehaviour
 	public GameObject m_StatusIcon;
 
 	public TweenAlpha m_UnlockFadeTween;
-	GameObject newFXm_UnlockFX;
+	GameObject m_UnlockFX;
 
 	float m_StatusTimer = 0.15f;
 	
@@ -137,9 +137,9 @@ public class LocationButton : MonoBehaviour
 	{
 		// The effect is parented to this button and destroyed in OnDisable, so it does not outlive
 		// the button.
-		newFXm_UnlockFX =  Instantiate( Resources.Load( "Particles/BuildingUnlockFX") , this.gameObject.transform, false) as GameObject;
+		m_UnlockFX =  Instantiate( Resources.Load( "Particles/BuildingUnlockFX") , this.gameObject.transform, false) as GameObject;
 
-		RenderQueueModifier renderQueueMod = newFXm_UnlockFX.GetComponent<RenderQueueModifier>();
+		RenderQueueModifier renderQueueMod = m_UnlockFX.GetComponent<RenderQueueModifier>();
 
 		// The render-queue target is the location sprite, so the particles draw in the right order
 		// relative to that sprite.
@@ -154,9 +154,9 @@ public class LocationButton : MonoBehaviour
 
 	public void OnDisable()
 	{
-		if(newFXm_UnlockFX != null)
+		if(m_UnlockFX != null)
 		{
-			Destroy(newFXm_UnlockFX);
+			Destroy(m_UnlockFX);
 		}
 	}
 }

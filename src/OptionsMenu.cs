@@ -103,20 +103,20 @@ public class OptionsMenu : MonoBehaviour
     /// </summary>
     public void Init()
     {
-        string sC = Localization.language;
+        string sCurrentLanguage = Localization.language;
         LanguageButton[] allButtons = GetComponentsInChildren<LanguageButton>();
-        foreach (LanguageButton _b in allButtons)
+        foreach (LanguageButton button in allButtons)
         {
-            m_AllLanguageButtons.Add(_b);
+            m_AllLanguageButtons.Add(button);
         }
 
-        foreach (LanguageButton _b in m_AllLanguageButtons)
+        foreach (LanguageButton button in m_AllLanguageButtons)
         {
             // Only the button whose enum name equals the current language gets its toggle set;
             // with no match, no toggle is set here.
-            if (_b.m_Language.ToString() == sC)
+            if (button.m_Language.ToString() == sCurrentLanguage)
             {
-                _b.GetComponentInChildren<UIToggle>().value = true;
+                button.GetComponentInChildren<UIToggle>().value = true;
             }
         }
 
@@ -363,9 +363,9 @@ public class OptionsMenu : MonoBehaviour
         // different divisor.
         m_MainContainer.height = (int)((Screen.height) / 1.5f);
 
-        foreach (LanguageButton _b in m_AllLanguageButtons)
+        foreach (LanguageButton button in m_AllLanguageButtons)
         {
-            _b.GetComponent<UIWidget>().height = (int)((m_LanguageButtonContainer.height) / 2.25f);
+            button.GetComponent<UIWidget>().height = (int)((m_LanguageButtonContainer.height) / 2.25f);
         }
 
         print("Resolution Change!");

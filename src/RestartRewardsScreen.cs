@@ -80,9 +80,9 @@ public class RestartRewardsScreen : GameScreen
 		GameObject rewardPopup			= NGUITools.AddChild(ScreenSystem.GetCurrentScreen(), Resources.Load("UIElements/RewardPopup2D") as GameObject);
 		// The prefab must have the label as its first child, with an accessibility element beneath
 		// it.
-		UILabel text				= rewardPopup.transform.GetChild(0).GetComponent<UILabel>();
-		text.text					= sContent;
-		text.GetComponentInChildren<UAP_BaseElement>().m_Text	= sContent;
+		UILabel label				= rewardPopup.transform.GetChild(0).GetComponent<UILabel>();
+		label.text					= sContent;
+		label.GetComponentInChildren<UAP_BaseElement>().m_Text	= sContent;
 		GameObject.Destroy(rewardPopup, 3.5f);
 
 		// Play sound

@@ -82,16 +82,16 @@ public class UpgradesScreen : GameScreen
 		this.m_AllUpgrades.Clear();
 		// Casts each index to LocationTypes, which assumes the enum values run 0..Length-1 with no
 		// gaps.
-		int length = Enum.GetValues(typeof(Database.LocationTypes)).Length;
-		for (int i = 0; i < length; i++)
+		int locationCount = Enum.GetValues(typeof(Database.LocationTypes)).Length;
+		for (int i = 0; i < locationCount; i++)
 		{
-			Database.LocationTypes locationTypes = (Database.LocationTypes)i;
+			Database.LocationTypes location = (Database.LocationTypes)i;
 			// These four locations never get a group of their own.
-			if (locationTypes != Database.LocationTypes.Castle && locationTypes != Database.LocationTypes.City && locationTypes != Database.LocationTypes.Princess && locationTypes != Database.LocationTypes.Homestead)
+			if (location != Database.LocationTypes.Castle && location != Database.LocationTypes.City && location != Database.LocationTypes.Princess && location != Database.LocationTypes.Homestead)
 			{
-				bool hasUpgrades = Gameplay.Instance.OwnsLocation(locationTypes);
+				bool hasUpgrades = Gameplay.Instance.OwnsLocation(location);
 				// LocationTypes.None stands for the general, non-location upgrades.
-				string title = (locationTypes != Database.LocationTypes.None) ? Database.GetLocationName(locationTypes) : Localization.Get("General_Upgrades", true);
+				string title = (location != Database.LocationTypes.None) ? Database.GetLocationName(location) : Localization.Get("General_Upgrades", true);
 				// NGUI colour markup; it is dropped when accessibility is on so screen readers
 				// don't read the tags.
 				string colorStart = "[00FF00]";
@@ -101,11 +101,11 @@ public class UpgradesScreen : GameScreen
 					colorStart = string.Empty;
 					colorEnd = string.Empty;
 				}
-				List<SUpgrade> list = new List<SUpgrade>();
-				if (locationTypes == Database.LocationTypes.None)
+				List<SUpgrade> upgrades = new List<SUpgrade>();
+				if (location == Database.LocationTypes.None)
 				{
 					SUpgrade storageUpgrade = new SUpgrade();
-					list.Add(storageUpgrade);
+					upgrades.Add(storageUpgrade);
 					storageUpgrade.m_Name = Localization.Get("StorageSpace", true) + ": ";
 					storageUpgrade.m_SpriteName = Database.Instance.m_StorageIconName;
 					float storageModifier = Gameplay.Instance.GetStorageModifier();
@@ -122,15 +122,15 @@ public class UpgradesScreen : GameScreen
 						storageUpgrade.m_Text += Gameplay.Instance.GetStorage().ToString("0");
 					}
 					SUpgrade chestUpgrade = new SUpgrade();
-					list.Add(chestUpgrade);
+					upgrades.Add(chestUpgrade);
 					chestUpgrade.m_Name = Localization.Get("TreasureChests", true) + ": ";
 					chestUpgrade.m_SpriteName = Database.Instance.m_PriceIconName;
-					float percentageModifier = Gameplay.Instance.m_BoostsAndUpgrades.GetPercentageModifier(BoostBase.RewardType.TreasureChestValue, Database.LocationTypes.None, false);
-					if (percentageModifier > 1f)
+					float chestModifier = Gameplay.Instance.m_BoostsAndUpgrades.GetPercentageModifier(BoostBase.RewardType.TreasureChestValue, Database.LocationTypes.None, false);
+					if (chestModifier > 1f)
 					{
 						hasUpgrades = true;
 						chestUpgrade.m_Text += colorStart;
-						chestUpgrade.m_Text = chestUpgrade.m_Text + "+" + ((percentageModifier - 1f) * 100f).ToString("0.0") + "%";
+						chestUpgrade.m_Text = chestUpgrade.m_Text + "+" + ((chestModifier - 1f) * 100f).ToString("0.0") + "%";
 						chestUpgrade.m_Text += colorEnd;
 					}
 					else
@@ -139,11 +139,11 @@ public class UpgradesScreen : GameScreen
 						chestUpgrade.m_Text += "+0.00%";
 					}
 					SUpgrade automationUpgrade = new SUpgrade();
-					list.Add(automationUpgrade);
+					upgrades.Add(automationUpgrade);
 					automationUpgrade.m_Name = Localization.Get("AutomationDuration", true) + ": ";
 					automationUpgrade.m_SpriteName = Database.Instance.m_AutomationIconName;
-					int flatModifier = Gameplay.Instance.m_BoostsAndUpgrades.GetFlatModifier(BoostBase.RewardType.AutomationDuration, Database.Products.None);
-					if (flatModifier > 0)
+					int durationBonus = Gameplay.Instance.m_BoostsAndUpgrades.GetFlatModifier(BoostBase.RewardType.AutomationDuration, Database.Products.None);
+					if (durationBonus > 0)
 					{
 						float durationInMin = Database.Instance.GetAutomationDurationInSecs() / 60f;
 						hasUpgrades = true;
@@ -159,7 +159,7 @@ public class UpgradesScreen : GameScreen
 						automationUpgrade.m_Text += "10 min";
 					}
 					SUpgrade boostSlotUpgrade = new SUpgrade();
-					list.Add(boostSlotUpgrade);
+					upgrades.Add(boostSlotUpgrade);
 					boostSlotUpgrade.m_Name = Localization.Get("Boost_Slots_Count", true) + ": ";
 					boostSlotUpgrade.m_SpriteName = Database.Instance.m_QuickBoostIconName;
 					int quickBoostSlotCount = Gameplay.Instance.GetQuickBoostSlotCount();
@@ -177,7 +177,7 @@ public class UpgradesScreen : GameScreen
 					}
 
 					SUpgrade boostDurationUpgrade = new SUpgrade();
-					list.Add(boostDurationUpgrade);
+					upgrades.Add(boostDurationUpgrade);
 					boostDurationUpgrade.m_Name = Localization.Get("QuickBoostDuration", true) + ": ";
 					boostDurationUpgrade.m_SpriteName = Database.Instance.m_TimeSpeedIconName;
 					int startingTime = 10;
@@ -195,7 +195,7 @@ public class UpgradesScreen : GameScreen
 						boostDurationUpgrade.m_Text = boostDurationUpgrade.m_Text + startingTime.ToString("0") + " min";
 					}
 					SUpgrade bagOfGoldUpgrade = new SUpgrade();
-					list.Add(bagOfGoldUpgrade);
+					upgrades.Add(bagOfGoldUpgrade);
 					bagOfGoldUpgrade.m_Name = Localization.Get("BagOfGold_Value", true) + ": ";
 					bagOfGoldUpgrade.m_SpriteName = Database.Instance.m_PriceIconName;
 					uint startingBOGValue = 200u;
@@ -216,7 +216,7 @@ public class UpgradesScreen : GameScreen
 						bagOfGoldUpgrade.m_Text += Gameplay.FormatMoneyString(bagOfGoldBoostValue, false);
 					}
 					SUpgrade salesUpgrade = new SUpgrade();
-					list.Add(salesUpgrade);
+					upgrades.Add(salesUpgrade);
 					salesUpgrade.m_Name = Localization.Get("Sale_Prices", true) + ": ";
 					salesUpgrade.m_SpriteName = Database.Instance.m_PriceIconName;
 					float salesModifier = Gameplay.Instance.m_BoostsAndUpgrades.GetPercentageModifier(BoostBase.RewardType.SalesPrice, Database.LocationTypes.None, false);
@@ -235,7 +235,7 @@ public class UpgradesScreen : GameScreen
 						salesUpgrade.m_Text += "100%";
 					}
 					SUpgrade storagePriceUpgrade = new SUpgrade();
-					list.Add(storagePriceUpgrade);
+					upgrades.Add(storagePriceUpgrade);
 					storagePriceUpgrade.m_Name = Localization.Get("Storage_Prices", true) + ": ";
 					storagePriceUpgrade.m_SpriteName = Database.Instance.m_StorageIconName;
 					float storagePriceModifier = Gameplay.Instance.m_BoostsAndUpgrades.GetPercentageModifier(BoostBase.RewardType.StoragePrices, Database.LocationTypes.None, false);
@@ -253,7 +253,7 @@ public class UpgradesScreen : GameScreen
 						storagePriceUpgrade.m_Text += "100%";
 					}
 					SUpgrade buildingUpgrade = new SUpgrade();
-					list.Add(buildingUpgrade);
+					upgrades.Add(buildingUpgrade);
 					buildingUpgrade.m_Name = Localization.Get("Building_Price", true) + ": ";
 					buildingUpgrade.m_SpriteName = Database.Instance.m_BuildingIconName;
 					float buildingCostModifier = Gameplay.Instance.m_BoostsAndUpgrades.GetPercentageModifier(BoostBase.RewardType.BuildingCosts, Database.LocationTypes.None, false);
@@ -269,16 +269,16 @@ public class UpgradesScreen : GameScreen
 						buildingUpgrade.m_Text += "100%";
 					}
 					SUpgrade unlockUpgrade = new SUpgrade();
-					list.Add(unlockUpgrade);
+					upgrades.Add(unlockUpgrade);
 					unlockUpgrade.m_Name = Localization.Get("UnlockPrices", true) + ": ";
 					unlockUpgrade.m_SpriteName = Database.Instance.m_PriceIconName;
-					int flatModifier2 = Gameplay.Instance.m_BoostsAndUpgrades.GetFlatModifier(BoostBase.RewardType.RecipeCost, Database.Products.None);
-					if (flatModifier2 > 0)
+					int unlockDiscount = Gameplay.Instance.m_BoostsAndUpgrades.GetFlatModifier(BoostBase.RewardType.RecipeCost, Database.Products.None);
+					if (unlockDiscount > 0)
 					{
 						hasUpgrades = true;
 						unlockUpgrade.m_Text += colorStart;
 						// RecipeCost is a flat value shown as a percentage off.
-						unlockUpgrade.m_Text = unlockUpgrade.m_Text + "-" + flatModifier2.ToString("0") + "%";
+						unlockUpgrade.m_Text = unlockUpgrade.m_Text + "-" + unlockDiscount.ToString("0") + "%";
 						unlockUpgrade.m_Text += colorEnd;
 					}
 					else
@@ -289,16 +289,16 @@ public class UpgradesScreen : GameScreen
 				else
 				{
 					SUpgrade speedUpgrade = new SUpgrade();
-					list.Add(speedUpgrade);
+					upgrades.Add(speedUpgrade);
 					speedUpgrade.m_Name = Localization.Get("ProductionSpeed", true) + ": ";
 					speedUpgrade.m_SpriteName = Database.Instance.m_TimeSpeedIconName;
-					float percentageModifier2 = Gameplay.Instance.m_BoostsAndUpgrades.GetPercentageModifier(BoostBase.RewardType.ProductionSpeed, locationTypes, false);
-					if (percentageModifier2 < 1f)
+					float speedModifier = Gameplay.Instance.m_BoostsAndUpgrades.GetPercentageModifier(BoostBase.RewardType.ProductionSpeed, location, false);
+					if (speedModifier < 1f)
 					{
 						hasUpgrades = true;
 						speedUpgrade.m_Text += colorStart;
 						// The speed modifier scales time, so it is inverted: 0.8 shows as 125%.
-						speedUpgrade.m_Text = speedUpgrade.m_Text + Mathf.RoundToInt(1f / percentageModifier2 * 100f).ToString("0") + "%";
+						speedUpgrade.m_Text = speedUpgrade.m_Text + Mathf.RoundToInt(1f / speedModifier * 100f).ToString("0") + "%";
 						speedUpgrade.m_Text += colorEnd;
 					}
 					else
@@ -306,11 +306,11 @@ public class UpgradesScreen : GameScreen
 						speedUpgrade.m_Text += "100%";
 					}
 					SUpgrade salesUpgrade = new SUpgrade();
-					list.Add(salesUpgrade);
+					upgrades.Add(salesUpgrade);
 					salesUpgrade.m_Name = Localization.Get("Sale_Prices", true) + ": ";
 					salesUpgrade.m_SpriteName = Database.Instance.m_PriceIconName;
-					float salesModifier = Gameplay.Instance.m_BoostsAndUpgrades.GetPercentageModifier(BoostBase.RewardType.SalesPrice, locationTypes, false);
-					float percentageModifier3 = Gameplay.Instance.m_BoostsAndUpgrades.GetPercentageModifier(BoostBase.RewardType.SalesPrice, Database.LocationTypes.None, false);
+					float salesModifier = Gameplay.Instance.m_BoostsAndUpgrades.GetPercentageModifier(BoostBase.RewardType.SalesPrice, location, false);
+					float generalSalesModifier = Gameplay.Instance.m_BoostsAndUpgrades.GetPercentageModifier(BoostBase.RewardType.SalesPrice, Database.LocationTypes.None, false);
 					float punchCardRewardModifier = Gameplay.Instance.m_DailyPunchCard.GetPunchCardRewardModifier();
 					// Only a location's own bonus makes hasUpgrades true; the global and
 					// punch-card factors are folded in for display only.
@@ -318,7 +318,7 @@ public class UpgradesScreen : GameScreen
 					{
 						hasUpgrades = true;
 					}
-					salesModifier = salesModifier * percentageModifier3 * punchCardRewardModifier;
+					salesModifier = salesModifier * generalSalesModifier * punchCardRewardModifier;
 					if (salesModifier > 1f)
 					{
 						salesUpgrade.m_Text += colorStart;
@@ -330,20 +330,20 @@ public class UpgradesScreen : GameScreen
 						salesUpgrade.m_Text += "100%";
 					}
 					SUpgrade buildingUpgrade = new SUpgrade();
-					list.Add(buildingUpgrade);
+					upgrades.Add(buildingUpgrade);
 					buildingUpgrade.m_Name = Localization.Get("Building_Price", true) + ": ";
 					buildingUpgrade.m_SpriteName = Database.Instance.m_BuildingIconName;
-					float percentageModifier4 = Gameplay.Instance.m_BoostsAndUpgrades.GetPercentageModifier(BoostBase.RewardType.BuildingCosts, locationTypes, false);
-					float percentageModifier5 = Gameplay.Instance.m_BoostsAndUpgrades.GetPercentageModifier(BoostBase.RewardType.BuildingCosts, Database.LocationTypes.None, false);
-					if (percentageModifier4 < 1f)
+					float buildingCostModifier = Gameplay.Instance.m_BoostsAndUpgrades.GetPercentageModifier(BoostBase.RewardType.BuildingCosts, location, false);
+					float generalBuildingCostModifier = Gameplay.Instance.m_BoostsAndUpgrades.GetPercentageModifier(BoostBase.RewardType.BuildingCosts, Database.LocationTypes.None, false);
+					if (buildingCostModifier < 1f)
 					{
 						hasUpgrades = true;
 					}
-					percentageModifier4 *= percentageModifier5;
-					if (percentageModifier4 < 1f)
+					buildingCostModifier *= generalBuildingCostModifier;
+					if (buildingCostModifier < 1f)
 					{
 						buildingUpgrade.m_Text += colorStart;
-						buildingUpgrade.m_Text = buildingUpgrade.m_Text + (percentageModifier4 * 100f).ToString("0") + "%";
+						buildingUpgrade.m_Text = buildingUpgrade.m_Text + (buildingCostModifier * 100f).ToString("0") + "%";
 						buildingUpgrade.m_Text += colorEnd;
 					}
 					else
@@ -354,20 +354,20 @@ public class UpgradesScreen : GameScreen
 					if (Localization.Exists("Automations_Name"))
 					{
 						SUpgrade automationUpgrade = new SUpgrade();
-						list.Add(automationUpgrade);
+						upgrades.Add(automationUpgrade);
 						automationUpgrade.m_Name = Localization.Get("Automations_Name", true) + ": ";
 						automationUpgrade.m_SpriteName = Database.Instance.m_AutomationIconName;
-						float percentageModifier6 = Gameplay.Instance.m_BoostsAndUpgrades.GetPercentageModifier(BoostBase.RewardType.AutomationCosts, locationTypes, false);
-						float percentageModifier7 = Gameplay.Instance.m_BoostsAndUpgrades.GetPercentageModifier(BoostBase.RewardType.AutomationCosts, Database.LocationTypes.None, false);
-						if (percentageModifier6 < 1f)
+						float automationCostModifier = Gameplay.Instance.m_BoostsAndUpgrades.GetPercentageModifier(BoostBase.RewardType.AutomationCosts, location, false);
+						float generalAutomationCostModifier = Gameplay.Instance.m_BoostsAndUpgrades.GetPercentageModifier(BoostBase.RewardType.AutomationCosts, Database.LocationTypes.None, false);
+						if (automationCostModifier < 1f)
 						{
 							hasUpgrades = true;
 						}
-						percentageModifier6 *= percentageModifier7;
-						if (percentageModifier6 < 1f)
+						automationCostModifier *= generalAutomationCostModifier;
+						if (automationCostModifier < 1f)
 						{
 							automationUpgrade.m_Text += colorStart;
-							automationUpgrade.m_Text = automationUpgrade.m_Text + (percentageModifier6 * 100f).ToString("0") + "%";
+							automationUpgrade.m_Text = automationUpgrade.m_Text + (automationCostModifier * 100f).ToString("0") + "%";
 							automationUpgrade.m_Text += colorEnd;
 						}
 						else
@@ -375,20 +375,20 @@ public class UpgradesScreen : GameScreen
 							automationUpgrade.m_Text += "100%";
 						}
 					}
-					List<Database.Products> productListForDepartment = Database.Instance.GetProductListForDepartment(locationTypes);
+					List<Database.Products> productListForDepartment = Database.Instance.GetProductListForDepartment(location);
 					foreach (Database.Products product in productListForDepartment)
 					{
 						SUpgrade outputUpgrade = new SUpgrade();
-						list.Add(outputUpgrade);
+						upgrades.Add(outputUpgrade);
 						outputUpgrade.m_Name = Database.Instance.GetProductName(product) + ": ";
 						outputUpgrade.m_SpriteName = Database.Instance.GetProductSpriteName(product);
-						int flatModifier3 = Gameplay.Instance.m_BoostsAndUpgrades.GetFlatModifier(BoostBase.RewardType.ProductionOutput, product);
-						if (flatModifier3 > 0)
+						int outputBonus = Gameplay.Instance.m_BoostsAndUpgrades.GetFlatModifier(BoostBase.RewardType.ProductionOutput, product);
+						if (outputBonus > 0)
 						{
 							hasUpgrades = true;
 							outputUpgrade.m_Text += colorStart;
 							// Base output is one item, so a flat bonus of 2 shows as 3.
-							outputUpgrade.m_Text += (1 + flatModifier3).ToString("0");
+							outputUpgrade.m_Text += (1 + outputBonus).ToString("0");
 							outputUpgrade.m_Text += colorEnd;
 						}
 						else
@@ -400,7 +400,7 @@ public class UpgradesScreen : GameScreen
 						if (!Gameplay.IsBaseProduct(product))
 						{
 							SUpgrade unlockUpgrade = new SUpgrade();
-							list.Add(unlockUpgrade);
+							upgrades.Add(unlockUpgrade);
 							unlockUpgrade.m_Name = Localization.Get("UnlockPrice", true) + ": ";
 							unlockUpgrade.m_SpriteName = Database.Instance.GetProductSpriteName(product);
 							int discount = Gameplay.Instance.m_BoostsAndUpgrades.GetFlatModifier(BoostBase.RewardType.RecipeCost, product);
@@ -433,7 +433,7 @@ public class UpgradesScreen : GameScreen
 					upgradeButton.m_Container.leftAnchor.target = this.m_UpgradesScrollView.panel.transform;
 					upgradeButton.m_Container.rightAnchor.target = this.m_UpgradesScrollView.panel.transform;
 					this.m_AllUpgrades.Add(upgradeButton);
-					foreach (SUpgrade entry in list)
+					foreach (SUpgrade entry in upgrades)
 					{
 						upgradeButton.AddEntry(entry.m_SpriteName, entry.m_Name, entry.m_Text);
 					}
