@@ -112,8 +112,7 @@ public class BuildingInfoWindow : MonoBehaviour
         // Height scales with the UI root, e.g. an active height of 1400 gives a 1000 high
         // container.
         m_MainContainer.height = (int) (ScreenSystem.GetUIRoot().activeHeight / 1.4f);
-        Vector3 pos = new Vector3(0,10,0);
-        m_MainContainer.transform.localPosition = pos;
+        m_MainContainer.transform.localPosition = new Vector3(0,10,0);
 
         // All four buttons start hidden and disabled (state 2); only products reachable below are
         // switched on.

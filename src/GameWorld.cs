@@ -319,8 +319,7 @@ public class GameWorld : MonoBehaviour
 
 	public static void LookAt(float x, float y)
 	{
-		Vector3 pos = new Vector3(x, y, 0.0f);
-		Instance.m_MapTexture.transform.position = pos;
+		Instance.m_MapTexture.transform.position = new Vector3(x, y, 0.0f);
 	}
 
 	public static Vector2 GetLookAtPoint()

@@ -353,8 +353,7 @@ public class Gameplay : MonoBehaviour {
 		}
 
 		// Parse time last save
-		long temp = Convert.ToInt64(timeOfLastSave);
-		DateTime oldDate = DateTime.FromBinary(temp);
+		DateTime oldDate = DateTime.FromBinary(Convert.ToInt64(timeOfLastSave));
 
 		if(UnbiasedTime.Instance.Now() < oldDate) {
 			// Something wrong with the time, don't continue
@@ -1280,8 +1279,7 @@ public class Gameplay : MonoBehaviour {
 
 		// GUA version
 		string installDate = LoadAndSave.LoadValue<string> ("InstallDate", DateTime.Today.ToBinary ().ToString ());
-		long temp = Convert.ToInt64(installDate);
-		DateTime oldDate = DateTime.FromBinary(temp);
+		DateTime oldDate = DateTime.FromBinary(Convert.ToInt64(installDate));
 		
 		int totalDaysActive = DateTime.Today.Subtract(oldDate).Days;
 
@@ -1473,8 +1471,7 @@ public class Gameplay : MonoBehaviour {
 		int[] steps = new int[] { 175, 275, 450, 1000, 3000, 4500, 6000, 7500 };
 		if(numModifier <= steps.Length) {
 			int priceF = 10 * steps[ numModifier - 1];
-			int p = Mathf.RoundToInt(priceF * storageMod);
-			return (uint) Database.RoundPrice(p, true);
+			return (uint) Database.RoundPrice(Mathf.RoundToInt(priceF * storageMod), true);
 		}
 		else {
 			int stepsBeforeAsymptotic = 1000;
@@ -1486,8 +1483,7 @@ public class Gameplay : MonoBehaviour {
 			var step = (numModifier - (steps.Length + 1));
 			var f = b + ((numModifier - (steps.Length + 1) + 1) * factor) * stepsBeforeAsymptotic + (step * (a + stepsBeforeAsymptotic));
 
-			int p = Mathf.RoundToInt(f * storageMod);
-			return (uint) Database.RoundPrice(p, true);
+			return (uint) Database.RoundPrice(Mathf.RoundToInt(f * storageMod), true);
 		}
 	}
 
@@ -1841,10 +1837,7 @@ public class Gameplay : MonoBehaviour {
 	}
 	
 	public static string FormatMoneyString(ulong money, bool ignoreAccessibility = false) {
-		string newString;
-
-		newString = UAP_AccessibilityManager.FormatNumberToCurrentLocale(money);
-		string formattedString = newString;
+		string formattedString = UAP_AccessibilityManager.FormatNumberToCurrentLocale(money);
 		if(UAP_AccessibilityManager.IsEnabled() && !ignoreAccessibility) {
 			if(Localization.language == "English" && money > 999) {
 				return  HumanFriendlyInteger.IntegerToWritten(money);
@@ -1863,15 +1856,6 @@ public class Gameplay : MonoBehaviour {
 				formattedString = string.Format("{0:n0}", money);
 			}
 			else {
-				ulong mod = money;
-
-				ulong rpTS = mod % 1000;
-				mod -= rpTS;
-
-				ulong rpBS = (mod % 1000000);
-				mod -= rpBS;
-				rpBS = rpBS / 1000;
-				
 				if(money >= 1000000000000) {
 					formattedString = string.Format("{0:n1}", Mathf.RoundToInt(money / 100000000000f) / 10f);
 					if(IsBillionAMilliard()) {
@@ -1903,8 +1887,7 @@ public class Gameplay : MonoBehaviour {
 				}
 			}
 		}
-		newString = formattedString;
-		return newString;
+		return formattedString;
 	}
 	
 	private static bool IsBillionAMilliard() {

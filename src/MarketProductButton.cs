@@ -59,9 +59,7 @@ public class MarketProductButton : MonoBehaviour
 
 		m_CurrentSalesAmount.text = "0";
 
-		Database database = Database.Instance;
-		
-		m_ProductName.text = database.GetProductName( product );
+		m_ProductName.text = Database.Instance.GetProductName( product );
 		
 		m_SalePrice = Database.Instance.GetProductSalePrice( m_Product );
 		

@@ -601,11 +601,9 @@ public class TipsManagement : MonoBehaviour
 		if(m_HasTriedBoosts)
 			return false;
 
-		int amount = Gameplay.Instance.GetSlotCountForLocation(Database.LocationTypes.Lumberyard);
-
 		// A second Lumberyard slot triggers the boosts step. Its hint is queued for the next
 		// manual work, and the map arrow is sent toward the castle.
-		if(amount >= 2)
+		if(Gameplay.Instance.GetSlotCountForLocation(Database.LocationTypes.Lumberyard) >= 2)
 		{
 			m_HasTriedBoosts = true;
 			QueueTip(TipQueueAction.ManualWork, Localization.Get("Hint_QuickBoosts"));

@@ -375,8 +375,7 @@ public class UpgradesScreen : GameScreen
 							automationUpgrade.m_Text += "100%";
 						}
 					}
-					List<Database.Products> productListForDepartment = Database.Instance.GetProductListForDepartment(location);
-					foreach (Database.Products product in productListForDepartment)
+					foreach (Database.Products product in Database.Instance.GetProductListForDepartment(location))
 					{
 						SUpgrade outputUpgrade = new SUpgrade();
 						upgrades.Add(outputUpgrade);
