@@ -95,7 +95,7 @@ public class LocationButton : MonoBehaviour
 						NGUITools.SetActive( m_StatusIcon.gameObject, Gameplay.Instance.m_BoostsAndUpgrades.IsBoostAvailable() );
 					}
 				}
-				else if (m_Location == default(Database.LocationTypes) || m_Location == Database.LocationTypes.Homestead)
+				else if (m_Location == Database.LocationTypes.None || m_Location == Database.LocationTypes.Homestead)
 				{
 					return;
 				}

@@ -40,7 +40,7 @@ public class QuestsScreen : GameScreen
 		int count	= Gameplay.Instance.GetQuickBoostSlotCount();
 		// Exactly four slots are assumed; m_BoostButtons needs at least four entries. Only the
 		// first count slots are enabled.
-		for(int i = 0; i < 4; ++i)
+		for(int i = 0; i < BoostManagement.kSlotCount; ++i)
 		{
 			m_BoostButtons[i].EnableBoostButton(i < count, i);
 		}
@@ -50,7 +50,7 @@ public class QuestsScreen : GameScreen
 
 	public void EnableAllBoostButtons()
 	{
-		for(int i = 0; i < 4; ++i)
+		for(int i = 0; i < BoostManagement.kSlotCount; ++i)
 		{
 			if(!m_BoostButtons[i].IsButtonEnabled())
 			{

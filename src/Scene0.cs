@@ -68,8 +68,8 @@ public static class Scene0
 			AddLocationButton(world.m_MapTexture.transform, location);
 
 		screens.m_TopMenu = Wired("TopMenu", root.transform, typeof(TopMenu)).GetComponent<TopMenu>();
-		screens.m_TopMenu.m_BoostIndicators = Children<UISprite>(screens.m_TopMenu, "BoostIndicator", 4);
-		screens.m_TopMenu.m_BoostScaleTweens = Children<TweenScale>(screens.m_TopMenu, "BoostScaleTween", 4);
+		screens.m_TopMenu.m_BoostIndicators = Children<UISprite>(screens.m_TopMenu, "BoostIndicator", BoostManagement.kSlotCount);
+		screens.m_TopMenu.m_BoostScaleTweens = Children<TweenScale>(screens.m_TopMenu, "BoostScaleTween", BoostManagement.kSlotCount);
 		screens.m_BottomMenu = Wired("BottomMenu", root.transform, typeof(BottomMenu)).GetComponent<BottomMenu>();
 
 		gameplay.m_OptionsMenu = Wired("OptionsMenu", root.transform, typeof(OptionsMenu)).GetComponent<OptionsMenu>();
@@ -173,7 +173,7 @@ public static class Scene0
 
 	static void SetUpQuestsScreen(QuestsScreen screen)
 	{
-		screen.m_BoostButtons = Children<BoostButton>(screen, "BoostButton", 4);
+		screen.m_BoostButtons = Children<BoostButton>(screen, "BoostButton", BoostManagement.kSlotCount);
 		screen.m_ArrowTarget_FirstBoostButton = screen.m_BoostButtons[0].transform;
 		// Each slot: a padlock when locked, a free sign when open, the countdown while a boost runs.
 		foreach (BoostButton button in screen.m_BoostButtons)
