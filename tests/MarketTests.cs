@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 using P = Database.Products;
 
-// Issue 7: selling at the market, extending storage, the treasure chest and the homestead.
+// Selling at the market, extending storage, the treasure chest and the homestead.
 public class MarketTests
 {
 	const string Market = "UIRoot/ScreenSystem/MarketScreen";

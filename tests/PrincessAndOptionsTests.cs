@@ -2,7 +2,7 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-// Issue 9: the princess, the options (audio, notifications, language, accessibility), cloud save, rate app,
+// The princess, the options (audio, notifications, language, accessibility), cloud save, rate app,
 // more games and the debug window.
 public class PrincessAndOptionsTests
 {

@@ -2,7 +2,7 @@ using UnityEngine;
 using Xunit;
 using P = Database.Products;
 
-// Issue 6: production: buying locations and buildings, products, recipes, automation, storage.
+// Production: buying locations and buildings, products, recipes, automation, storage.
 public class ProductionTests
 {
 	const string Screen = "UIRoot/ScreenSystem/LocationScreen";

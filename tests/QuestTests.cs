@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-// Issue 8: quests, quick boosts, the ad-free purchase, upgrades and the reset with rewards.
+// Quests, quick boosts, the ad-free purchase, upgrades and the reset with rewards.
 public class QuestTests
 {
 	const string Castle = "UIRoot/ScreenSystem/QuestsScreen";

@@ -3,7 +3,7 @@ using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
-// Issue 4: progress is kept: quitting, pausing and autosave, offline catch-up, old saves, export and import.
+// Progress is kept: quitting, pausing and autosave, offline catch-up, old saves, export and import.
 public class SaveTests
 {
 	const string Building = "UIRoot/ScreenSystem/LocationScreen/m_BuildingGrid/Building_0/";

@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-// Issue 3: the game starts, and the player finds their way around it.
+// The game starts, and the player finds their way around it.
 public class StartTests
 {
 	[Fact]

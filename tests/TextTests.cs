@@ -6,7 +6,7 @@ using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
-// Issue 5: the game's data and texts.
+// The game's data and texts.
 public class TextTests
 {
 	static readonly Regex RawKey = new Regex(@": [A-Z][A-Za-z0-9]*_[A-Za-z0-9_]+$", RegexOptions.Multiline);
