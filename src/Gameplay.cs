@@ -1837,7 +1837,7 @@ public class Gameplay : MonoBehaviour {
 	}
 	
 	public static string FormatMoneyString(ulong money, bool ignoreAccessibility = false) {
-		string formattedString = UAP_AccessibilityManager.FormatNumberToCurrentLocale(money);
+		string formattedString;
 		if(UAP_AccessibilityManager.IsEnabled() && !ignoreAccessibility) {
 			if(Localization.language == "English" && money > 999) {
 				return  HumanFriendlyInteger.IntegerToWritten(money);
